@@ -1,0 +1,33 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Test_Multiplayer_Shooter
+{
+	/// <summary>
+	/// A projectile. Only pos, rotations, model and inv are read by the shown drawing and collision
+	/// code.
+	/// </summary>
+	public class Bullet
+	{
+        public float updownRot;
+        public float leftrightRot;
+        public Model model;
+        public Vector3 pos;
+        public Vector3 destination;
+        public float move_speed = 3;
+        /// <summary>
+        /// When true, the bullet is not removed when it breaks a block.
+        /// </summary>
+        public bool inv = false;
+        public float angle = 0;
+
+        public Bullet(Model nmodel, Vector3 position, Vector3 target, float updown, float leftright)
+        {
+            model = nmodel;
+            pos = position;
+            destination = target;
+            updownRot = updown;
+            leftrightRot = leftright;
+        }
+    }
+}

@@ -25,6 +25,8 @@ namespace Test_Multiplayer_Shooter
         /// </summary>
         protected override void Update(GameTime gameTime)
         {
+            oldKeyboardState = currentKeyboardState;
+            currentKeyboardState = Keyboard.GetState();
             // Loading is deferred for a few frames so the first frames can draw before the heavy
             // content loads. game_load flips only after every asset below is loaded.
             if (!game_load)

@@ -593,4 +593,8 @@ namespace Test_Multiplayer_Shooter
 
         }
     }
+
+    // One protocol under two names: the sender writes DataType, ReceiveNetworkData reads PacketTypes.
+    public enum PacketTypes : byte { Camera, Bullet, Broken_Block, Power }
+    public enum DataType : byte { CameraPosition = (byte)PacketTypes.Camera, BulletPosition = (byte)PacketTypes.Bullet, KillBlocks = (byte)PacketTypes.Broken_Block, HasPower = (byte)PacketTypes.Power }
 }

@@ -15,47 +15,8 @@ namespace Test_Multiplayer_Shooter
     /// <summary>
     /// This is the main type for your game
     /// </summary>
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        private DateTime dt;
-
-        private Vector3 flying_player;
-
-        private Texture2D slow;
-        private Texture2D beam_texture,transparent_block,sticks;
-        public Texture2D bloodred;
-
-        private NetworkSession networkSession;
-        private AvailableNetworkSessionCollection availableSessions;
-        private BoundingFrustum Frustum;
-        private SpriteBatch spriteBatch;
-        private SpriteFont font;
-        private Texture2D arm,bullet;
-
-        private Model model;
-        public Model beam,bullet_model;
-
-        private List<Block> flying_blocks;
-        private List<Bullet> flying_bullets;
-        private int score;
-        private bool power_available;
-        private int power_type;
-        private bool tutorial;
-        private float timerr;
-        public BoundingBox cube_bound;
-
-        public bool trial_mode;
-        public List<Bullet> temp_bullets;
-        public List<Particle> particles;
-
-        private int nextPlayer;
-        private Texture2D[] player_skin;
-        public int[] color_lock;
-        public int[] model_lock;
-        public Model[] player_model;
-        private SignedInGamer[] gamer_viewports = new SignedInGamer[4];
-        private Camera[] camera;
-        public List<Bullet> bullets;
 
         public void draw_skin_selection()
         {

@@ -20,16 +20,6 @@ namespace Test_Multiplayer_Shooter
 
         #region help_Microsoft_functions
 
-        //save my definition in file
-        public struct SaveGameData
-        {
-           
-            #region Fields
-
-            public string gamer_tag;
-            public int points;
-            #endregion
-        }
 
  
 

@@ -1614,7 +1614,6 @@ namespace Test_Multiplayer_Shooter
                                         }
                                         else
                                         {
-                                            bool new_unlock = false;
                                             // Checked once per results screen: whether this
                                             // match's award will push the first active local
                                             // player past a model or skin threshold. The award is
@@ -1624,6 +1623,7 @@ namespace Test_Multiplayer_Shooter
                                                 // Ten seconds on the results screen, unless Back
                                                 // ends it sooner.
                                                 timerr = 10;
+                                                new_unlock = false;
                                                 for (int i = 0; i < 4; i += 1)
                                                 {
                                                     if (camera[i].active)
@@ -1716,6 +1716,7 @@ namespace Test_Multiplayer_Shooter
                                                 }
                                                 keep_sending = 0;
                                                 play_victory = false;
+                                                check_unlock = false;
                                                 menu = true;
                                                 start_level = false;
                                                 is_alive.Clear();

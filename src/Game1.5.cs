@@ -172,9 +172,9 @@ namespace Test_Multiplayer_Shooter
                     y += font.LineSpacing;
                 }
             }
-            // The list starts at y = 50 and advances one line for the header, so 122 is reached
-            // only when no gamer row was added; this assumes a font LineSpacing of exactly 72 and
-            // breaks if the font changes.
+            // The list starts at y = 50 and advances one line for the header and one per listed
+            // gamer, so 122 is reached with exactly one gamer row; this assumes a font LineSpacing
+            // of exactly 36 and breaks if the font changes.
             if (y == 122)
             {
                 if (!trial_mode)

@@ -26,9 +26,9 @@ namespace XNA_Data
                 // Start: the player falls from (6, 8, 6) onto this platform.
                 Floor(blocks, 0, 12, 0, 2, 10, 0);
                 // Stage 1: one block higher, so only a jump gets on it (X >= 14).
-                Floor(blocks, 14, 20, 2, 2, 10, 0);
+                Floor(blocks, 14, 20, 2, 2, 10, 4);
                 // Stage 2: a floor behind a yellow wall too tall to jump; a shot opens it (X >= 22).
-                Floor(blocks, 22, 28, 2, 2, 10, 0);
+                Floor(blocks, 22, 28, 2, 2, 10, 1);
                 for (int y = 4; y <= 16; y += 2)
                     Floor(blocks, 22, 22, y, 2, 10, 2);
                 // Stage 3: the large green platform to the right and below (Z >= 16), under the

@@ -178,6 +178,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             Gamer.SignedInGamers.Clear();
             Guide.IsTrialMode = true;
             VirtualPads.Attach();
+            game.Disposed += (sender, e) => VirtualPads.Detach();
         }
 
         public override void Update(GameTime gameTime)

@@ -30,9 +30,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         static delegate* unmanaged<IntPtr, int, byte, int> setButton;
         static delegate* unmanaged<void> update;
 
-        /// <summary>Plugs in two virtual controllers; MonoGame's event loop then registers them.</summary>
+        /// <summary>
+        /// Plugs in two virtual controllers, unless they are still plugged in; MonoGame's event
+        /// loop then registers them.
+        /// </summary>
         public static void Attach()
         {
+            if (joysticks[0] != IntPtr.Zero)
+                return;
             var library = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
             attachVirtual = (delegate* unmanaged<int, int, int, int, int>)NativeLibrary.GetExport(library, "SDL_JoystickAttachVirtual");
             open = (delegate* unmanaged<int, IntPtr>)NativeLibrary.GetExport(library, "SDL_JoystickOpen");
@@ -48,6 +53,12 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
         }
 
+        /// <summary>Forgets the pads when their game ends: SDL unplugs them as it quits.</summary>
+        public static void Detach()
+        {
+            Array.Clear(joysticks);
+        }
+
         /// <summary>Sets one pad's buttons, sticks (-1..1, up positive) and triggers (0..1).</summary>
         public static void Set(PlayerIndex pad, Buttons buttons, Vector2 leftStick = default, Vector2 rightStick = default, float leftTrigger = 0, float rightTrigger = 0)
         {
@@ -58,8 +69,9 @@ namespace Microsoft.Xna.Framework.GamerServices
             setAxis(joystick, 1, Axis(-leftStick.Y));
             setAxis(joystick, 2, Axis(rightStick.X));
             setAxis(joystick, 3, Axis(-rightStick.Y));
-            setAxis(joystick, 4, Axis(leftTrigger));
-            setAxis(joystick, 5, Axis(rightTrigger));
+            // A trigger's axis runs from its lowest value (released) to its highest.
+            setAxis(joystick, 4, Axis(leftTrigger * 2 - 1));
+            setAxis(joystick, 5, Axis(rightTrigger * 2 - 1));
             update();
         }
 
@@ -91,7 +103,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         static short Axis(float value)
         {
-            return (short)(MathHelper.Clamp(value, -1, 1) * short.MaxValue);
+            return (short)MathF.Round(-0.5f + MathHelper.Clamp(value, -1, 1) * 32767.5f);
         }
     }
 }

@@ -440,10 +440,11 @@ namespace Test_Multiplayer_Shooter
                             // player has dismissed that message and show_tut is false again.
                             if (tut == 11)
                             {
-                                // Teardown returns to the menu with no players signed in. Clearing
-                                // tutorial and warning while menu is left as it is lets the menu
-                                // branch take over on the next frame.
+                                // Teardown returns to the menu with no players joined. Clearing
+                                // tutorial and warning and setting menu lets the menu branch take
+                                // over on the next frame.
                                 tutorial = false;
+                                menu = true;
                                 gamer_picture[0] = null;
                                 gamer_picture[1] = null;
                                 blocks.Clear();

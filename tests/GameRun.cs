@@ -109,6 +109,23 @@ namespace Test_Multiplayer_Shooter.Tests
             yield return 2;
         }
 
+        /// <summary>Pad 1 joins at the menu and presses Start: in trial, the tutorial begins.</summary>
+        public IEnumerable<object> StartTutorial()
+        {
+            yield return Loaded();
+            yield return Join(PlayerIndex.One);
+            yield return Press(PlayerIndex.One, Buttons.Start);
+            Assert.True(Get<bool>("tutorial"));
+        }
+
+        /// <summary>Waits for the tutorial's message box and dismisses it with Y.</summary>
+        public IEnumerable<object> Dismiss()
+        {
+            yield return Until(() => Get<bool>("show_tut"));
+            yield return Press(PlayerIndex.One, Buttons.Y);
+            Assert.False(Get<bool>("show_tut"));
+        }
+
         /// <summary>Presses and releases buttons on a pad.</summary>
         public IEnumerable<object> Press(PlayerIndex pad, Buttons buttons)
         {
@@ -123,7 +140,7 @@ namespace Test_Multiplayer_Shooter.Tests
         {
             for (int i = 0; !condition(); i++)
             {
-                Assert.True(i < frames, "timed out waiting");
+                Assert.True(i < frames, "timed out waiting, tut " + Get<int>("tut") + " at " + Camera(0).cameraPosition);
                 yield return 1;
             }
         }

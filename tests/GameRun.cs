@@ -8,6 +8,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Test_Multiplayer_Shooter;
 using Xunit;
@@ -118,6 +119,46 @@ namespace Test_Multiplayer_Shooter.Tests
             Assert.True(Get<bool>("tutorial"));
         }
 
+        /// <summary>
+        /// Pads 1 and 2 join in trial after the tutorial, Start leads to the warning screen, and A
+        /// there to model choice.
+        /// </summary>
+        public IEnumerable<object> LocalModelChoice()
+        {
+            yield return Loaded();
+            yield return Join(PlayerIndex.One);
+            yield return Join(PlayerIndex.Two);
+            Set("check_tutorial", true);
+            yield return Press(PlayerIndex.One, Buttons.Start);
+            Assert.True(Get<bool>("warning"));
+            yield return Press(PlayerIndex.One, Buttons.A);
+            Assert.True(Get<bool>("select_skins"));
+        }
+
+        /// <summary>Pad 1 joins the full version with a LIVE profile and presses Start: model choice.</summary>
+        public IEnumerable<object> OnlineModelChoice()
+        {
+            yield return Loaded();
+            Guide.IsTrialMode = false;
+            Pad(PlayerIndex.One, Buttons.A);
+            yield return 1;
+            GoOnline(Gamer.SignedInGamers[PlayerIndex.One]);
+            yield return 2;
+            Pad(PlayerIndex.One);
+            yield return 2;
+            Assert.Equal(1, Get<int>("nextPlayer"));
+            yield return Press(PlayerIndex.One, Buttons.Start);
+            Assert.False(Get<bool>("warning"));
+            Assert.True(Get<bool>("select_skins"));
+        }
+
+        /// <summary>A test's own call: the profile is on LIVE and may play online.</summary>
+        public static void GoOnline(SignedInGamer gamer)
+        {
+            gamer.IsSignedInToLive = true;
+            gamer.Privileges.AllowOnlineSessions = true;
+        }
+
         /// <summary>Waits for the tutorial's message box and dismisses it with Y.</summary>
         public IEnumerable<object> Dismiss()
         {
@@ -147,6 +188,7 @@ namespace Test_Multiplayer_Shooter.Tests
 
         public void Dispose()
         {
+            (Game?.Components.Count > 0 ? Get<NetworkSession>("networkSession") : null)?.Dispose();
             if (Directory.Exists(StorageRoot))
                 Directory.Delete(StorageRoot, true);
         }

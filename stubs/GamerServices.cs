@@ -73,8 +73,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public SignedInGamer this[PlayerIndex index] => gamers.Find(g => g.PlayerIndex == index);
 
-        public SignedInGamer this[int index] => gamers[index];
-
         internal void Add(SignedInGamer gamer)
         {
             gamers.Add(gamer);

@@ -16,6 +16,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         // Keyboard map: A, B, X, Y, Back, Start, then left stick up/down/left/right, right stick
         // up/down/left/right, left trigger, right trigger.
+        static readonly Buttons[] KeyButtons = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.Start };
         static readonly Keys[][] KeyMap =
         {
             new[] { Keys.Space, Keys.Back, Keys.C, Keys.V, Keys.Escape, Keys.Enter, Keys.Up, Keys.Down, Keys.Left, Keys.Right, Keys.I, Keys.K, Keys.J, Keys.L, Keys.Q, Keys.E },
@@ -85,10 +86,9 @@ namespace Microsoft.Xna.Framework.GamerServices
             {
                 Keys[] k = KeyMap[pad];
                 Buttons buttons = 0;
-                Buttons[] mapped = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.Start };
-                for (int b = 0; b < mapped.Length; b++)
+                for (int b = 0; b < KeyButtons.Length; b++)
                     if (keyboard.IsKeyDown(k[b]))
-                        buttons |= mapped[b];
+                        buttons |= KeyButtons[b];
                 Set((PlayerIndex)pad, buttons,
                     new Vector2(Direction(keyboard, k[9], k[8]), Direction(keyboard, k[6], k[7])),
                     new Vector2(Direction(keyboard, k[13], k[12]), Direction(keyboard, k[10], k[11])),

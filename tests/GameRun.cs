@@ -57,8 +57,9 @@ namespace Test_Multiplayer_Shooter.Tests
             {
                 try
                 {
-                    // Games are not disposed: that quits SDL, and Mesa's GLX crashes when SDL opens
-                    // OpenGL again in the same process.
+                    // Games are not disposed, and stay referenced so that no finalizer does it:
+                    // that quits SDL, and Mesa's GLX crashes when SDL opens OpenGL again in the
+                    // same process.
                     Game = new Game1();
                     Finished.Add(Game);
                     Game.IsFixedTimeStep = false;
@@ -188,7 +189,8 @@ namespace Test_Multiplayer_Shooter.Tests
 
         public void Dispose()
         {
-            (Game?.Components.Count > 0 ? Get<NetworkSession>("networkSession") : null)?.Dispose();
+            if (Game != null)
+                Get<NetworkSession>("networkSession")?.Dispose();
             if (Directory.Exists(StorageRoot))
                 Directory.Delete(StorageRoot, true);
         }

@@ -33,8 +33,9 @@ namespace Test_Multiplayer_Shooter.Tests
                 yield return 30;
                 Assert.InRange(run.Get<int>("score"), 25, 35);
                 Assert.False(session.LocalGamers[0].IsReady);
-                run.Set("timerr", 0.01f);
-                yield return 3;
+                // The countdown is down to its last moment.
+                run.Set("timerr", 0f);
+                yield return 1;
                 Assert.True(session.LocalGamers[0].IsReady);
                 Assert.Equal(NetworkSessionState.Lobby, session.SessionState);
 
@@ -111,7 +112,7 @@ namespace Test_Multiplayer_Shooter.Tests
 
                 SendCamera(new Vector3(10, -60, 30), false);
                 yield return run.Until(() => run.Get<int>("survivors") == 1);
-                yield return run.Until(() => run.Get<bool>("check_unlock"));
+                yield return run.Until(() => run.Get<bool>("check_unlock"), 10000);
                 Assert.True(run.Get<bool>("new_unlock"));
                 yield return run.Press(PlayerIndex.One, Buttons.Back);
                 Assert.True(run.Get<bool>("menu"));

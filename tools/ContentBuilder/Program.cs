@@ -342,27 +342,11 @@ void main()
         w.Write(4); // parameters
         foreach (string name in new[] { "xWorld", "xView", "xProjection" })
         {
-            w.Write((byte)2); // Matrix
-            w.Write((byte)3); // Single
-            w.Write(name);
-            w.Write("");
-            w.Write(0);
-            w.Write((byte)4);
-            w.Write((byte)4);
-            w.Write(0);
-            w.Write(0);
+            WriteParameter(w, 2, 3, name, 4); // Matrix of Single, identity to start
             for (int i = 0; i < 16; i++)
                 w.Write(i % 5 == 0 ? 1f : 0f);
         }
-        w.Write((byte)3); // Object
-        w.Write((byte)5); // Texture
-        w.Write("xTexture");
-        w.Write("");
-        w.Write(0);
-        w.Write((byte)0);
-        w.Write((byte)0);
-        w.Write(0);
-        w.Write(0);
+        WriteParameter(w, 3, 5, "xTexture", 0); // Object of Texture
         w.Write(1); // techniques
         w.Write("Textured");
         w.Write(0);
@@ -376,6 +360,23 @@ void main()
         w.Write(false);
         w.Write(Encoding.ASCII.GetBytes("MGFX"));
         return stream.ToArray();
+    }
+
+    /// <summary>
+    /// An effect parameter's head: class, type, name, no semantic or annotations, its size, and
+    /// no elements or struct members.
+    /// </summary>
+    static void WriteParameter(BinaryWriter w, byte parameterClass, byte type, string name, byte size)
+    {
+        w.Write(parameterClass);
+        w.Write(type);
+        w.Write(name);
+        w.Write("");
+        w.Write(0);
+        w.Write(size);
+        w.Write(size);
+        w.Write(0);
+        w.Write(0);
     }
 
     /// <summary>SpriteFont1: ASCII 32-126 from DejaVu Sans, glyphs under 25 pixels, LineSpacing 36.</summary>

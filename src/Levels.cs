@@ -43,10 +43,10 @@ namespace XNA_Data
                 for (int x = 52; x <= 86; x += 2)
                     if (x != 70)
                         blocks.Add(Block(x, -2, 104, 4));
-                // Stages 8 to 10: the power-up's platform, one at Y 10, then one at Y 40 that only
-                // the high jump reaches.
+                // Stages 8 to 10: the power-up's platform, then one at Y 16 and one at Y 40, each
+                // reached from the one before by the high jump (a rise of about 30.7).
                 Floor(blocks, 88, 92, 6, 105, 109, 1);
-                Floor(blocks, 94, 98, 8, 105, 109, 0);
+                Floor(blocks, 94, 98, 14, 105, 109, 0);
                 Floor(blocks, 100, 104, 38, 105, 109, 3);
                 return blocks;
             }

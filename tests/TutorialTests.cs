@@ -24,12 +24,12 @@ namespace Test_Multiplayer_Shooter.Tests
                 Assert.Equal(2, run.Camera(0).cameraPosition.Y, 3);
 
                 // Where each stage's message is given: on the platform above, past the yellow
-                // wall, on the green platform, then along the hard run to the high platforms.
+                // wall, on the green platform, then along the hard run.
                 var places = new (int stage, Vector3 at)[]
                 {
                     (2, new Vector3(16, 5, 6)), (3, new Vector3(24, 5, 6)), (4, new Vector3(30, 1, 20)),
                     (6, new Vector3(30, 1, 36)), (7, new Vector3(50, 1, 40)), (8, new Vector3(50, 1, 102)),
-                    (9, new Vector3(74, 1, 104)), (10, new Vector3(96, 11, 107)), (11, new Vector3(102, 41, 107)),
+                    (9, new Vector3(74, 1, 104)),
                 };
                 foreach (var (stage, at) in places)
                 {
@@ -46,12 +46,42 @@ namespace Test_Multiplayer_Shooter.Tests
                         Assert.Equal(5, run.Get<int>("tut"));
                     }
                 }
+                // By pad alone from here: run to the end of the hard run, jump onto the power-up's
+                // platform and take it, then high-jump to the platform at Y 16 and to the top.
+                Camera player = run.Camera(0);
+                GameRun.Pad(PlayerIndex.One, y: 1);
+                yield return run.Until(() => player.cameraPosition.X >= 85.5f);
+                yield return Jump(player, 8.5f, 89.5f);
+                GameRun.Pad(PlayerIndex.One, x: 1);
+                yield return run.Until(() => player.has_power);
+                GameRun.Pad(PlayerIndex.One);
+                yield return Jump(player, 16.5f, 96);
+                yield return run.Dismiss();
+                Assert.Equal(10, run.Get<int>("tut"));
+                yield return Jump(player, 40.5f, 102);
+                yield return run.Dismiss();
+                Assert.Equal(11, run.Get<int>("tut"));
                 yield return 2;
                 Assert.False(run.Get<bool>("tutorial"));
                 Assert.True(run.Get<bool>("menu"));
                 Assert.Empty(run.Get<List<Block>>("blocks"));
                 Assert.Equal(0, run.Get<int>("nextPlayer"));
                 Assert.Null(run.Get<object>("networkSession"));
+                // The next Start, in trial, is the warning screen.
+                yield return run.Join(PlayerIndex.One);
+                yield return run.Press(PlayerIndex.One, Buttons.Start);
+                Assert.True(run.Get<bool>("warning"));
+            }
+
+            // Jumps with A, waits to rise above the platform, then walks forward onto it and lands.
+            IEnumerable<object> Jump(Camera player, float above, float x)
+            {
+                yield return run.Press(PlayerIndex.One, Buttons.A);
+                yield return run.Until(() => player.cameraPosition.Y > above);
+                GameRun.Pad(PlayerIndex.One, y: 1);
+                yield return run.Until(() => player.cameraPosition.X >= x);
+                GameRun.Pad(PlayerIndex.One);
+                yield return run.Until(() => !player.falling && player.jumping == 0);
             }
         }
 

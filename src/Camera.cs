@@ -228,8 +228,8 @@ namespace Test_Multiplayer_Shooter
 
             // Create LookAt
             CreateLookAt();
-            // The fixed ratio 800/480 matches the full screen and the 400×240 quadrants. The
-            // 800×240 half viewports have a ratio of 10:3.
+            // The ratio 800/480 is the full screen's; set_Viewport sets the ratio of the
+            // viewport it picks.
             projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f),
                 800.0f /
                 480.0f, 0.1f, 100.0f);
@@ -320,6 +320,7 @@ namespace Test_Multiplayer_Shooter
                     viewport.MinDepth = 0.0f;
                     viewport.MaxDepth = 1.0f;
             }
+            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), viewport.AspectRatio, 0.1f, 100.0f);
         }
 
         /// <summary>

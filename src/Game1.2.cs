@@ -1256,6 +1256,7 @@ namespace Test_Multiplayer_Shooter
                                         }
                                         start_level = true;
                                         Level_Setup(networkSession.SessionProperties[0].Value, networkSession.SessionProperties[1].Value);
+                                        Random new_ran = new Random();
                                         foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
                                         {
                                             // Only local gamers allowed online (or everyone in
@@ -1269,7 +1270,6 @@ namespace Test_Multiplayer_Shooter
                                                         gamer.EnableSendVoice(gamer2, true);
                                                     }
                                                 }
-                                                Random new_ran = new Random();
                                                 // Next(0, 1) always returns 0. The real spawn index
                                                 // is drawn below.
                                                 int new_num = new_ran.Next(0, 1);
@@ -1801,12 +1801,10 @@ namespace Test_Multiplayer_Shooter
                                             // time and stops early at 200 ms or less.
                                             if (availableSessions[i].CurrentGamerCount <= (8 - nextPlayer))
                                             {
-                                                // Only the Milliseconds component of the round-trip
-                                                // time is compared, not the total time.
-                                                if (time_example > availableSessions[i].QualityOfService.AverageRoundtripTime.Milliseconds)
+                                                if (time_example > availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds)
                                                 {
                                                     selectedSessionIndex = i;
-                                                    time_example = availableSessions[i].QualityOfService.AverageRoundtripTime.Milliseconds;
+                                                    time_example = (float)availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds;
                                                     if (time_example <= 200)
                                                     {
                                                         break;

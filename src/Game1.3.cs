@@ -120,8 +120,9 @@ namespace Test_Multiplayer_Shooter
                     // Read a single network packet.
                     gamer.ReceiveData(packetReader, out sender);
 
-                    // Discard packets sent by local gamers: we already know their state!
-                    if (sender.IsLocal)
+                    // Discard packets sent by local gamers: we already know their state! A sender
+                    // that has left the session comes as null, and its packet is dropped too.
+                    if (sender == null || sender.IsLocal)
                         continue;
 
                     bool el = false;
@@ -413,8 +414,10 @@ namespace Test_Multiplayer_Shooter
 
             if (currentKeyboardState.IsKeyUp(Keys.B) && oldKeyboardState.IsKeyDown(Keys.B))
             {
+                networkSession.Dispose();
                 networkSession = null;
                 availableSessions = null;
+                return;
             }
 
             // XBOX LIVE PHASE

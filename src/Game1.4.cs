@@ -130,6 +130,7 @@ namespace Test_Multiplayer_Shooter
             // The render target must be unset before returning, or later drawing would land in the
             // texture instead of the back buffer.
             grapD.SetRenderTarget(renderTarget2D);
+            grapD.Clear(Color.Transparent);
             spriteBatch.Begin();
             spriteBatch.DrawString(font, display_name, new Vector2(0, 0), Color.Green);
             spriteBatch.End();

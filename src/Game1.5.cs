@@ -107,12 +107,11 @@ namespace Test_Multiplayer_Shooter
                     spriteBatch.DrawString(font, camera[3].g.Gamertag, new Vector2(425, 200), Color.Green);
                     if (camera[3].points < model_lock[camera[3].player_model])
                     {
-                        // This slot's warning draws at x 525 while its tag sits at 425.
-                        spriteBatch.DrawString(font, "Need " + model_lock[camera[3].player_model] + " Points", new Vector2(525, 300), Color.Red);
+                        spriteBatch.DrawString(font, "Need " + model_lock[camera[3].player_model] + " Points", new Vector2(425, 300), Color.Red);
                     }
                     else if (camera[3].points < color_lock[camera[3].player_skin])
                     {
-                        spriteBatch.DrawString(font, "Need " + color_lock[camera[3].player_skin] + " Points", new Vector2(525, 300), Color.Red);
+                        spriteBatch.DrawString(font, "Need " + color_lock[camera[3].player_skin] + " Points", new Vector2(425, 300), Color.Red);
                     }
                 }
             }
@@ -443,6 +442,8 @@ namespace Test_Multiplayer_Shooter
         public void move_particles()
         {
 
+            // One Random for the pass, so beams spawned in the same frame differ.
+            Random rando = new Random();
             for (int i = 0; i < particles.Count(); i++)
             {
                 particles[i].Update();
@@ -453,9 +454,7 @@ namespace Test_Multiplayer_Shooter
                     // in this same pass.
                     if (particles[i].life % 10 == 0)
                     {
-                        // A new Random per spawn is seeded from the clock, so spawns in the same
-                        // frame tend to get the same value from Next(0, 4), which yields 0 to 3.
-                        Random rando = new Random();
+                        // Next(0, 4) yields 0 to 3.
                         int im = rando.Next(0, 4);
                         Particle particle = new Particle(1, beam, particles[i].pos, im, 0, beam_texture);
                         particles.Add(particle);
@@ -463,11 +462,10 @@ namespace Test_Multiplayer_Shooter
                 }
                 if (particles[i].life <= 0)
                 {
-                    // Removing shifts later entries down one index, so the method returns at once
-                    // to avoid skipping or overrunning the list; at most one expired particle is
-                    // removed per call and the rest go on the next frame.
+                    // Removing shifts later entries down one index, so the same index is visited
+                    // again.
                     particles.Remove(particles[i]);
-                    return;
+                    i--;
                 }
             }
 

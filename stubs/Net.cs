@@ -139,11 +139,12 @@ namespace Microsoft.Xna.Framework.Net
                         gamer.inbox.Enqueue((bytes, Info));
         }
 
+        /// <summary>Reads the oldest packet; its sender is null if that gamer has left the session.</summary>
         public int ReceiveData(PacketReader data, out NetworkGamer sender)
         {
             var (bytes, from) = inbox.Dequeue();
             data.Load(bytes);
-            sender = Session.AllGamers.First(g => g.Info == from);
+            sender = Session.AllGamers.FirstOrDefault(g => g.Info == from);
             return bytes.Length;
         }
 

@@ -177,6 +177,16 @@ namespace Test_Multiplayer_Shooter.Tests
             yield return 2;
         }
 
+        /// <summary>Presses and releases a key, in the key list that MonoGame's SDL events fill.</summary>
+        public IEnumerable<object> PressKey(Keys key)
+        {
+            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keys.Add(key);
+            yield return 2;
+            keys.Remove(key);
+            yield return 2;
+        }
+
         /// <summary>Waits until the condition holds, failing after a number of frames.</summary>
         public IEnumerable<object> Until(Func<bool> condition, int frames = 600)
         {

@@ -116,6 +116,9 @@ namespace Test_Multiplayer_Shooter.Tests
                 Assert.Equal(Levels.Blocks(level).Select(b => b.Key), run.Get<List<Block>>("blocks").Select(b => b.pos));
                 Assert.Equal(power, run.Get<int>("power_type"));
                 Assert.Equal(new[] { 5, 6, 0, 0 }, run.Get<int[]>("gamer_viewports_index"));
+                // The projection keeps the 800x240 half screen's ratio.
+                Matrix projection = run.Camera(1).projection;
+                Assert.Equal(800f / 240, projection.M22 / projection.M11, 3);
                 Assert.Same(run.Camera(1), session.LocalGamers[1].Tag);
                 Assert.Equal(2, run.Get<int>("survivors"));
 

@@ -40,6 +40,11 @@ namespace Test_Multiplayer_Shooter.Tests
                 Assert.Equal(NetworkSessionState.Lobby, session.SessionState);
 
                 yield return run.Press(PlayerIndex.One, Buttons.Y);
+                // The keyboard's B leaves the session, and the game hosts a new one.
+                yield return run.PressKey(Keys.B);
+                Assert.True(session.IsDisposed);
+                session = run.Get<NetworkSession>("networkSession");
+                Assert.True(session.IsHost);
                 yield return run.Press(PlayerIndex.One, Buttons.B);
                 Assert.True(session.IsDisposed);
                 Assert.True(run.Get<bool>("menu"));
@@ -49,7 +54,8 @@ namespace Test_Multiplayer_Shooter.Tests
 
         // Jobs 8 and 9: a rival session joins the game's online session; camera and broken-block
         // packets reach the game, the game's camera packet reaches the rival, the rival's fall
-        // ends the match with points and the unlock notice, and the winner's points are saved.
+        // ends the match with points and the unlock notice, a packet from the rival after it left is
+        // dropped, and the winner's points are saved.
         [Fact]
         public void Online_match_exchanges_packets_counts_the_rival_and_saves_the_winners_points()
         {
@@ -112,6 +118,10 @@ namespace Test_Multiplayer_Shooter.Tests
 
                 SendCamera(new Vector3(10, -60, 30), false);
                 yield return run.Until(() => run.Get<int>("survivors") == 1);
+                // The rival's last packet is read after the rival has left: the game drops it.
+                SendCamera(new Vector3(10, -60, 30), false);
+                rivalSession.Dispose();
+                yield return 2;
                 yield return run.Until(() => run.Get<bool>("check_unlock"), 10000);
                 Assert.True(run.Get<bool>("new_unlock"));
                 yield return run.Press(PlayerIndex.One, Buttons.Back);
@@ -120,7 +130,7 @@ namespace Test_Multiplayer_Shooter.Tests
                 int award = today == DayOfWeek.Friday || today == DayOfWeek.Saturday || today == DayOfWeek.Sunday ? 16 : 8;
                 Assert.Equal(award, run.Camera(0).points);
                 Assert.Equal(award, SavedPoints(run));
-                Assert.Single(rivalSession.AllGamers);
+                Assert.True(session.IsDisposed);
             }
         }
 

@@ -126,9 +126,9 @@ namespace Test_Multiplayer_Shooter
                         continue;
 
                     bool el = false;
-                    // Readers inside one packet are drained until a Camera record is seen; Bullet,
-                    // Broken_Block and Power records fall through to read the next type byte, so a
-                    // Camera record is expected to close every packet.
+                    // Readers inside one packet are drained until a CameraPosition record is seen;
+                    // BulletPosition, KillBlocks and HasPower records fall through to read the next
+                    // type byte, so a CameraPosition record is expected to close every packet.
                     while (!el)
                     {
                         int packetType;
@@ -136,7 +136,7 @@ namespace Test_Multiplayer_Shooter
 
                         switch (packetType)
                         {
-                            case (byte)PacketTypes.Camera:
+                            case (byte)DataType.CameraPosition:
                                 Camera remoteCamera = sender.Tag as Camera;
                                 HalfSingle readHalf = new HalfSingle();
 
@@ -275,7 +275,7 @@ namespace Test_Multiplayer_Shooter
                                 break;
                             // Bullet records carry no velocity; a zero vector is passed and
                             // direction comes from the decoded pitch and yaw.
-                            case (byte)PacketTypes.Bullet:
+                            case (byte)DataType.BulletPosition:
                                 // NEW BULLET IS BROADCAST!
                                 Vector3 bullet_absPos = new Vector3(0, 0, 0);
                                 byte unint16;
@@ -309,7 +309,7 @@ namespace Test_Multiplayer_Shooter
                                 temp_bullets.Add(temp);
 
                                 break;
-                            case (byte)PacketTypes.Broken_Block:
+                            case (byte)DataType.KillBlocks:
                                 HalfSingle d = new HalfSingle();
 
                                 d.PackedValue = packetReader.ReadUInt16();
@@ -381,7 +381,7 @@ namespace Test_Multiplayer_Shooter
                                 blocks[index].active = false;
 
                                 break;
-                            case (byte)PacketTypes.Power:
+                            case (byte)DataType.HasPower:
 
                                 // A pickup from another player only takes the power-up if it is
                                 // still available locally, so the sound plays once.
@@ -597,7 +597,6 @@ namespace Test_Multiplayer_Shooter
         }
     }
 
-    // One protocol under two names: the sender writes DataType, ReceiveNetworkData reads PacketTypes.
-    public enum PacketTypes : byte { Camera, Bullet, Broken_Block, Power }
-    public enum DataType : byte { CameraPosition = (byte)PacketTypes.Camera, BulletPosition = (byte)PacketTypes.Bullet, KillBlocks = (byte)PacketTypes.Broken_Block, HasPower = (byte)PacketTypes.Power }
+    // The record types of a packet; each record starts with its type as a byte.
+    public enum DataType : byte { CameraPosition, BulletPosition, KillBlocks, HasPower }
 }

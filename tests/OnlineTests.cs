@@ -88,7 +88,7 @@ namespace Test_Multiplayer_Shooter.Tests
                 var writer = new PacketWriter();
                 void SendCamera(Vector3 at, bool alive)
                 {
-                    writer.Write((byte)PacketTypes.Camera);
+                    writer.Write((byte)DataType.CameraPosition);
                     writer.Write(new HalfSingle(at.X).PackedValue);
                     writer.Write(new HalfSingle(at.Y).PackedValue);
                     writer.Write(new HalfSingle(at.Z).PackedValue);
@@ -99,7 +99,7 @@ namespace Test_Multiplayer_Shooter.Tests
                     writer.Write((byte)4);
                     rival.SendData(writer, SendDataOptions.None);
                 }
-                writer.Write((byte)PacketTypes.Broken_Block);
+                writer.Write((byte)DataType.KillBlocks);
                 writer.Write(new HalfSingle(5).PackedValue);
                 SendCamera(new Vector3(10, 20, 30), true);
                 yield return 2;

@@ -489,7 +489,7 @@ namespace Test_Multiplayer_Shooter
                 {
                     // Rapproche la camera de son joystick droit
 
-                    AddToCameraPosition(new Vector3(0.0f, 0.0f, (float)+sensibility));
+                    AddToCameraPosition(new Vector3(0.0f, 0.0f, sensibility));
                 }
             }
             // si le robot n'a pas de mur a droite

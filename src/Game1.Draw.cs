@@ -37,12 +37,8 @@ namespace Test_Multiplayer_Shooter
             // on.
             Random random = new Random();
 
-            int rx, ry;
-            rx = random.Next(1, 30);
-            props[0] = rx;
-
-            ry = random.Next(1, 11);
-            props[1] = ry;
+            props[0] = random.Next(1, 30);
+            props[1] = random.Next(1, 11);
 
 
             // Trial players are kept to a Local session, which never goes online. Both kinds allow
@@ -137,9 +133,7 @@ namespace Test_Multiplayer_Shooter
 
             grapD.SetRenderTarget(null);
 
-            Texture2D texture2D = (Texture2D)renderTarget2D;
-
-            return texture2D;
+            return renderTarget2D;
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Test_Multiplayer_Shooter
 
                     if (camera[i].current.ThumbSticks.Right.X != camera[i].previous.ThumbSticks.Right.X)
                     {
-                        camera[i].leftrightRot -= (float)(camera[i].rotationSpeed * -camera[i].current.ThumbSticks.Right.X);
+                        camera[i].leftrightRot -= camera[i].rotationSpeed * -camera[i].current.ThumbSticks.Right.X;
                     }
 
                     if (camera[i].leftrightRot < -1.3f)
@@ -58,7 +58,7 @@ namespace Test_Multiplayer_Shooter
 
                     if (camera[i].current.ThumbSticks.Right.Y != camera[i].previous.ThumbSticks.Right.Y)
                     {
-                        camera[i].updownRot -= (float)(camera[i].rotationSpeed * -camera[i].current.ThumbSticks.Right.Y);
+                        camera[i].updownRot -= camera[i].rotationSpeed * -camera[i].current.ThumbSticks.Right.Y;
 
                     }
 
@@ -131,8 +131,7 @@ namespace Test_Multiplayer_Shooter
                     // type byte, so a CameraPosition record is expected to close every packet.
                     while (!el)
                     {
-                        int packetType;
-                        packetType = packetReader.ReadByte();
+                        int packetType = packetReader.ReadByte();
 
                         switch (packetType)
                         {
@@ -153,36 +152,25 @@ namespace Test_Multiplayer_Shooter
                                 remoteCamera.cameraPosition.Z = readHalf.ToSingle();
 
                                 //Yaw Rotation
-                                Byte unnormalized = 0;
-                                unnormalized = packetReader.ReadByte();
                                 // Yaw arrives as one byte covering a full turn: 64 maps to 64 * 2π
                                 // / 256 = π/2. Local input clamps rotation to ±1.3, so negative
                                 // angles come back as values near 2π.
-                                remoteCamera.leftrightRot = (float)unnormalized * MathHelper.TwoPi / 256f;
+                                remoteCamera.leftrightRot = packetReader.ReadByte() * MathHelper.TwoPi / 256f;
 
                                 //Pitch Rotation
-                                unnormalized = 0;
-                                unnormalized = packetReader.ReadByte();
-                                // Pitch uses the same byte-per-turn scale as yaw, written with
-                                // Math.PI instead of MathHelper.TwoPi.
-                                remoteCamera.updownRot = (float)unnormalized * (float)(2 * Math.PI) / 256f;
+                                // Pitch uses the same byte-per-turn scale as yaw.
+                                remoteCamera.updownRot = packetReader.ReadByte() * MathHelper.TwoPi / 256f;
 
                                 //Active
-                                Alpha8 readAlpha = new Alpha8();
-                                readAlpha.PackedValue = packetReader.ReadByte();
-
                                 // Only a packed value of exactly 1 counts as active; any other
                                 // byte marks the remote player inactive.
-                                if (readAlpha.PackedValue == 1)
+                                if (packetReader.ReadByte() == 1)
                                     remoteCamera.active = true;
                                 else
                                     remoteCamera.active = false;
 
                                 //Player Model
-                                Byte unint8 = 0;
-                                unint8 = packetReader.ReadByte();
-                                int int8 = (int)unint8;
-                                remoteCamera.player_model = int8;
+                                remoteCamera.player_model = packetReader.ReadByte();
 
                                 // A byte above the local model count falls back to model 0 so it
                                 // can still index the model table.
@@ -192,10 +180,7 @@ namespace Test_Multiplayer_Shooter
                                 }
 
                                 //Player Skin
-                                unint8 = 0;
-                                unint8 = packetReader.ReadByte();
-                                int8 = (int)unint8;
-                                remoteCamera.player_skin = int8;
+                                remoteCamera.player_skin = packetReader.ReadByte();
 
                                 // Same fallback for skins: out-of-range values become skin 0.
                                 if (remoteCamera.player_skin > max_player_skins)
@@ -278,7 +263,6 @@ namespace Test_Multiplayer_Shooter
                             case (byte)DataType.BulletPosition:
                                 // NEW BULLET IS BROADCAST!
                                 Vector3 bullet_absPos = new Vector3(0, 0, 0);
-                                byte unint16;
                                 HalfSingle readHalf16 = new HalfSingle();
 
                                 //pos x y z
@@ -291,17 +275,9 @@ namespace Test_Multiplayer_Shooter
                                 readHalf16.PackedValue = packetReader.ReadUInt16();
                                 bullet_absPos.Z = readHalf16.ToSingle();
 
-                                // yaw pitch      
-                                float bullet_yaw = 0;
-                                float bullet_pitch = 0;
-
-                                unint16 = 0;
-                                unint16 = packetReader.ReadByte();
-                                bullet_yaw = (float)unint16 * MathHelper.TwoPi / 256f;
-
-                                unint16 = 0;
-                                unint16 = packetReader.ReadByte();
-                                bullet_pitch = (float)unint16 * MathHelper.TwoPi / 256f;
+                                // yaw pitch
+                                float bullet_yaw = packetReader.ReadByte() * MathHelper.TwoPi / 256f;
+                                float bullet_pitch = packetReader.ReadByte() * MathHelper.TwoPi / 256f;
 
                                 //create bullet
                                 Bullet temp = new Bullet(bullet_model, bullet_absPos, new Vector3(0, 0, 0), bullet_pitch, bullet_yaw);
@@ -310,12 +286,12 @@ namespace Test_Multiplayer_Shooter
 
                                 break;
                             case (byte)DataType.KillBlocks:
-                                HalfSingle d = new HalfSingle();
+                                HalfSingle packed_index = new HalfSingle();
 
-                                d.PackedValue = packetReader.ReadUInt16();
+                                packed_index.PackedValue = packetReader.ReadUInt16();
                                 // The block index is sent as a half-precision float, so indices
                                 // past 2048 lose precision and may land on a neighbouring block.
-                                int index = (int)d.ToSingle();
+                                int index = (int)packed_index.ToSingle();
 
                                 // Indices outside the block list are ignored rather than thrown
                                 // on.

@@ -150,10 +150,6 @@ namespace Test_Multiplayer_Shooter
                 {
                     string text = g.Gamertag;
 
-                    Camera player_camera;
-                    player_camera = g.Tag as Camera;
-
-
                     if (g.IsGuest)
                     {
                         text += " (Guest)";
@@ -220,7 +216,7 @@ namespace Test_Multiplayer_Shooter
             }
             // Only the first local gamer's ready state controls the auto-ready countdown; timerr
             // is truncated to whole seconds.
-            if(!trial_mode && !((LocalNetworkGamer)networkSession.LocalGamers[0]).IsReady )
+            if(!trial_mode && !networkSession.LocalGamers[0].IsReady )
             {
                 spriteBatch.DrawString(font, "Auto-Ready in: "+ (int)timerr + " seconds." , new Vector2(100, y + font.LineSpacing), Color.White);
             }
@@ -248,9 +244,8 @@ namespace Test_Multiplayer_Shooter
 
         public void draw_multiplayer_options()
         {
-            String text = "Finding Match...";
             spriteBatch.Begin();
-            spriteBatch.DrawString(font, text, new Vector2(275, 100), Color.Red);
+            spriteBatch.DrawString(font, "Finding Match...", new Vector2(275, 100), Color.Red);
             spriteBatch.DrawString(font, "If no games are available then you will", new Vector2(75, 200), Color.Gray);
             spriteBatch.DrawString(font, "automatically host a new session. When", new Vector2(75, 225), Color.Gray);
             spriteBatch.DrawString(font, "playing with friends it is recommended", new Vector2(75, 250), Color.Gray);
@@ -392,10 +387,8 @@ namespace Test_Multiplayer_Shooter
         {
             // A 4 unit cube around the player is tested against the frustum so off screen players
             // skip both the name and the model draw.
-            Vector3 min = new Vector3(camera1.cameraPosition.X - 2, camera1.cameraPosition.Y - 2, camera1.cameraPosition.Z - 2);
-            cube_bound.Min = min;
-            Vector3 max = new Vector3(camera1.cameraPosition.X + 2, camera1.cameraPosition.Y + 2, camera1.cameraPosition.Z + 2);
-            cube_bound.Max = max;
+            cube_bound.Min = new Vector3(camera1.cameraPosition.X - 2, camera1.cameraPosition.Y - 2, camera1.cameraPosition.Z - 2);
+            cube_bound.Max = new Vector3(camera1.cameraPosition.X + 2, camera1.cameraPosition.Y + 2, camera1.cameraPosition.Z + 2);
             if (Frustum.Contains(cube_bound) != ContainmentType.Disjoint)
             {
                 bool is_me = false;

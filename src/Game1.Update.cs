@@ -1270,9 +1270,6 @@ namespace Test_Multiplayer_Shooter
                                                         gamer.EnableSendVoice(gamer2, true);
                                                     }
                                                 }
-                                                // Next(0, 1) always returns 0. The real spawn index
-                                                // is drawn below.
-                                                int new_num = new_ran.Next(0, 1);
                                                 for (int i = 0; i < 4; i += 1)
                                                 {
                                                     // Links the network gamer to its camera through Tag,
@@ -1282,7 +1279,7 @@ namespace Test_Multiplayer_Shooter
                                                     {
                                                         is_alive.Add(true);
                                                         gamer_tag.Add(gamer.Gamertag);
-                                                        new_num = new_ran.Next(0, blocks.Count);
+                                                        int new_num = new_ran.Next(0, blocks.Count);
                                                         camera[i].cameraPosition = blocks[new_num].pos;
                                                         camera[i].cameraPosition.Y = blocks[new_num].pos.Y + 50;
                                                         camera[i].leftrightRot = 0;
@@ -1419,28 +1416,16 @@ namespace Test_Multiplayer_Shooter
                                                                 // Positions are packed as half floats to shrink
                                                                 // packets. Precision drops at large coordinates; for
                                                                 // example, near 100 the step is 0.0625.
-                                                                var HalfPosX = new HalfSingle(cur_bullet.pos.X);
-                                                                packetWriter.Write(HalfPosX.PackedValue);
+                                                                packetWriter.Write(new HalfSingle(cur_bullet.pos.X).PackedValue);
+                                                                packetWriter.Write(new HalfSingle(cur_bullet.pos.Y).PackedValue);
+                                                                packetWriter.Write(new HalfSingle(cur_bullet.pos.Z).PackedValue);
 
-                                                                var HalfPosY = new HalfSingle(cur_bullet.pos.Y);
-                                                                packetWriter.Write(HalfPosY.PackedValue);
-
-                                                                var HalfPosZ = new HalfSingle(cur_bullet.pos.Z);
-                                                                packetWriter.Write(HalfPosZ.PackedValue);
-
-                                                                float Temp_single = 0;
                                                                 // Angles are quantized to a byte, 256 steps per
                                                                 // turn. For example, π/2 gives 64. The byte cast
                                                                 // wraps negative or out-of-range values, so the
                                                                 // reader must decode with the same scale.
-                                                                Temp_single = cur_bullet.leftrightRot * 256;
-                                                                Temp_single /= ((float)Math.PI * 2);
-                                                                packetWriter.Write((byte)Temp_single);
-
-                                                                Temp_single = 0;
-                                                                Temp_single = cur_bullet.updownRot * 256;
-                                                                Temp_single /= ((float)Math.PI * 2);
-                                                                packetWriter.Write((byte)Temp_single);
+                                                                packetWriter.Write((byte)(cur_bullet.leftrightRot * 256 / MathHelper.TwoPi));
+                                                                packetWriter.Write((byte)(cur_bullet.updownRot * 256 / MathHelper.TwoPi));
                                                             }
                                                             kill_blocks_timer += 1;
                                                             if (kill_blocks_timer > max_kill_blocks_timer)
@@ -1452,8 +1437,7 @@ namespace Test_Multiplayer_Shooter
                                                                 foreach (int a in kill_blocks)
                                                                 {
                                                                     packetWriter.Write((byte)DataType.KillBlocks);
-                                                                    var HalfPosA = new HalfSingle(a);
-                                                                    packetWriter.Write(HalfPosA.PackedValue);
+                                                                    packetWriter.Write(new HalfSingle(a).PackedValue);
                                                                 }
                                                                 kill_blocks_timer = 0;
                                                             }
@@ -1558,41 +1542,15 @@ namespace Test_Multiplayer_Shooter
                                                                 packetWriter.Write((byte)DataType.HasPower);
                                                             }
                                                             packetWriter.Write((byte)DataType.CameraPosition);
-                                                            var HalfPosX = new HalfSingle(last.cameraPosition.X);
-                                                            packetWriter.Write(HalfPosX.PackedValue);
+                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.X).PackedValue);
+                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.Y).PackedValue);
+                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.Z).PackedValue);
 
-                                                            var HalfPosY = new HalfSingle(last.cameraPosition.Y);
-                                                            packetWriter.Write(HalfPosY.PackedValue);
-
-                                                            var HalfPosZ = new HalfSingle(last.cameraPosition.Z);
-                                                            packetWriter.Write(HalfPosZ.PackedValue);
-
-                                                            float Temp_single = 0;
-                                                            Temp_single = last.leftrightRot * 256;
-                                                            Temp_single /= ((float)Math.PI * 2);
-                                                            packetWriter.Write((byte)Temp_single);
-
-                                                            Temp_single = 0;
-                                                            Temp_single = last.updownRot * 256;
-                                                            Temp_single /= ((float)Math.PI * 2);
-                                                            packetWriter.Write((byte)Temp_single);
-
-                                                            Alpha8 Hal_sing = new Alpha8();
-                                                            if (last.active)
-                                                            {
-                                                                Hal_sing.PackedValue = 1;
-                                                            }
-                                                            else
-                                                            {
-                                                                Hal_sing.PackedValue = 0;
-                                                            }
-                                                            packetWriter.Write(Hal_sing.PackedValue);
-
-                                                            byte Temp_Byte = (byte)last.player_model;
-                                                            packetWriter.Write(Temp_Byte);
-
-                                                            Temp_Byte = (byte)last.player_skin;
-                                                            packetWriter.Write(Temp_Byte);
+                                                            packetWriter.Write((byte)(last.leftrightRot * 256 / MathHelper.TwoPi));
+                                                            packetWriter.Write((byte)(last.updownRot * 256 / MathHelper.TwoPi));
+                                                            packetWriter.Write(last.active ? (byte)1 : (byte)0);
+                                                            packetWriter.Write((byte)last.player_model);
+                                                            packetWriter.Write((byte)last.player_skin);
                                                             gamer.SendData(packetWriter, SendDataOptions.None);
                                                         }
                                                     }

@@ -262,12 +262,12 @@ namespace Test_Multiplayer_Shooter
                     if (camera.has_power && power_type == 4)
                     {
                         Bullet newbullet2 = new Bullet(model, camera.cameraPosition, camera.cameraDirection, camera.updownRot, camera.leftrightRot);
-                        Matrix rotationMatrixs2 = Matrix.CreateRotationX(newbullet2.updownRot) * Matrix.CreateRotationY(newbullet2.leftrightRot + (float)(Math.PI / 4));
+                        Matrix rotationMatrixs2 = Matrix.CreateRotationX(newbullet2.updownRot) * Matrix.CreateRotationY(newbullet2.leftrightRot + MathHelper.PiOver4);
                         Vector3 rotatedVectors2 = Vector3.Transform(new Vector3(0, 0, -1), rotationMatrixs2);
                         newbullet2.pos += .5f * rotatedVectors2;
                         bullets.Add(newbullet2);
                         Bullet newbullet3 = new Bullet(model, camera.cameraPosition, camera.cameraDirection, camera.updownRot, camera.leftrightRot);
-                        Matrix rotationMatrixs3 = Matrix.CreateRotationX(newbullet3.updownRot) * Matrix.CreateRotationY(newbullet3.leftrightRot - (float)(Math.PI / 4));
+                        Matrix rotationMatrixs3 = Matrix.CreateRotationX(newbullet3.updownRot) * Matrix.CreateRotationY(newbullet3.leftrightRot - MathHelper.PiOver4);
                         Vector3 rotatedVectors3 = Vector3.Transform(new Vector3(0, 0, -1), rotationMatrixs3);
                         newbullet3.pos += .5f * rotatedVectors3;
                         bullets.Add(newbullet3);

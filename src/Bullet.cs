@@ -4,8 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Test_Multiplayer_Shooter
 {
 	/// <summary>
-	/// A projectile. Only pos, rotations, model and inv are read by the shown drawing and collision
-	/// code.
+	/// A projectile. Only pos, rotations, move_speed, model and piercing are read by the game.
 	/// </summary>
 	public class Bullet
 	{
@@ -18,7 +17,7 @@ namespace Test_Multiplayer_Shooter
         /// <summary>
         /// When true, the bullet is not removed when it breaks a block.
         /// </summary>
-        public bool inv = false;
+        public bool piercing = false;
         public float angle = 0;
 
         public Bullet(Model nmodel, Vector3 position, Vector3 target, float updown, float leftright)

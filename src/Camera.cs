@@ -63,7 +63,7 @@ namespace Test_Multiplayer_Shooter
         /// <summary>
         /// robot gamer
         /// </summary>
-        public Gamer g;
+        public Gamer gamer;
 
         /// <summary>
         /// Viewport du smodel

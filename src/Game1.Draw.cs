@@ -120,18 +120,18 @@ namespace Test_Multiplayer_Shooter
             int texture_width = (int)font.MeasureString(display_name).X;
             int texture_height = (int)font.MeasureString(display_name).Y;
 
-            GraphicsDevice grapD = graphics.GraphicsDevice;
-            RenderTarget2D renderTarget2D = new RenderTarget2D(grapD, texture_width, texture_height);
+            GraphicsDevice device = graphics.GraphicsDevice;
+            RenderTarget2D renderTarget2D = new RenderTarget2D(device, texture_width, texture_height);
 
             // The render target must be unset before returning, or later drawing would land in the
             // texture instead of the back buffer.
-            grapD.SetRenderTarget(renderTarget2D);
-            grapD.Clear(Color.Transparent);
+            device.SetRenderTarget(renderTarget2D);
+            device.Clear(Color.Transparent);
             spriteBatch.Begin();
             spriteBatch.DrawString(font, display_name, new Vector2(0, 0), Color.Green);
             spriteBatch.End();
 
-            grapD.SetRenderTarget(null);
+            device.SetRenderTarget(null);
 
             return renderTarget2D;
         }
@@ -210,7 +210,7 @@ namespace Test_Multiplayer_Shooter
                                                             Camera cgamer = gamer_network.Tag as Camera;
                                                             if (cgamer != null)
                                                             {
-                                                                cgamer.g = gamer_network;
+                                                                cgamer.gamer = gamer_network;
                                                                 // Each eligible local gamer draws the whole scene
                                                                 // into their own viewport, with their own camera.
                                                                 GraphicsDevice.Viewport = cgamer.viewport;
@@ -255,7 +255,7 @@ namespace Test_Multiplayer_Shooter
                                                                         {
                                                                             if (cgamer2.active == true)
                                                                             {
-                                                                                cgamer2.g = gamer_network2;
+                                                                                cgamer2.gamer = gamer_network2;
 
                                                                                 // A gamer is not drawn in their own view. The Tag
                                                                                 // references are compared to detect that.
@@ -555,9 +555,9 @@ namespace Test_Multiplayer_Shooter
         {
             spriteBatch.Begin();
 
-            float bzz = 50.0f;
-            spriteBatch.DrawString(font, "Press Back Button to Exit.", new Vector2(200, bzz), Color.Yellow);
-            bzz = 100 + font.LineSpacing;
+            float y = 50.0f;
+            spriteBatch.DrawString(font, "Press Back Button to Exit.", new Vector2(200, y), Color.Yellow);
+            y = 100 + font.LineSpacing;
 
             foreach (NetworkGamer gamer_network in networkSession.AllGamers)
             {
@@ -599,15 +599,15 @@ namespace Test_Multiplayer_Shooter
 
                         if (gamer_network.IsTalking == true) display_name += " :-O";
                         // The winner is drawn on a fixed line at the top, and losers are stacked
-                        // below from bzz. Two winners would be drawn on the same spot.
+                        // below from y. Two winners would be drawn on the same spot.
                         spriteBatch.DrawString(font, display_name, new Vector2(100, 50 + font.LineSpacing), Color.Green);
                     }
                     else
                     {
                         display_name += " Lost the Game.";
                         if (gamer_network.IsTalking == true) display_name += " :-O";
-                        spriteBatch.DrawString(font, display_name, new Vector2(100, bzz), Color.Gray);
-                        bzz += font.LineSpacing;
+                        spriteBatch.DrawString(font, display_name, new Vector2(100, y), Color.Gray);
+                        y += font.LineSpacing;
                     }
                 }
             }

@@ -125,11 +125,11 @@ namespace Test_Multiplayer_Shooter
                     if (sender == null || sender.IsLocal)
                         continue;
 
-                    bool el = false;
+                    bool packet_done = false;
                     // Readers inside one packet are drained until a CameraPosition record is seen;
                     // BulletPosition, KillBlocks and HasPower records fall through to read the next
                     // type byte, so a CameraPosition record is expected to close every packet.
-                    while (!el)
+                    while (!packet_done)
                     {
                         int packetType = packetReader.ReadByte();
 
@@ -188,7 +188,7 @@ namespace Test_Multiplayer_Shooter
                                     remoteCamera.player_skin = 0;
                                 }
 
-                                remoteCamera.g = sender;
+                                remoteCamera.gamer = sender;
 
                                 // IF THIS PLAYER IS ACTIVE // UPDATE/ADD
                                 if (remoteCamera.active)
@@ -198,7 +198,7 @@ namespace Test_Multiplayer_Shooter
                                     {
                                         // Remote players are matched by gamertag, so one entry per
                                         // gamer is kept in temp_cameras.
-                                        if (temp_cameras[i].g.Gamertag == remoteCamera.g.Gamertag)
+                                        if (temp_cameras[i].gamer.Gamertag == remoteCamera.gamer.Gamertag)
                                         {
                                             pos = i;
                                             break;
@@ -228,7 +228,7 @@ namespace Test_Multiplayer_Shooter
                                 {
                                     for (int i = 0; i < temp_cameras.Count(); ++i)
                                     {
-                                        if (temp_cameras[i].g.Gamertag == remoteCamera.g.Gamertag)
+                                        if (temp_cameras[i].gamer.Gamertag == remoteCamera.gamer.Gamertag)
                                         {
                                             // Inactive players stay in the list with active
                                             // cleared rather than being removed, so indices into
@@ -255,7 +255,7 @@ namespace Test_Multiplayer_Shooter
 
 
 
-                                el = true;
+                                packet_done = true;
 
                                 break;
                             // Bullet records carry no velocity; a zero vector is passed and

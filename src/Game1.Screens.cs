@@ -66,7 +66,7 @@ namespace Test_Multiplayer_Shooter
             {
                 if (camera[0].active)
                 {
-                    spriteBatch.DrawString(font, camera[0].g.Gamertag, new Vector2(125, 50), Color.Green);
+                    spriteBatch.DrawString(font, camera[0].gamer.Gamertag, new Vector2(125, 50), Color.Green);
                     // The model lock is checked before the skin lock, so only one "Need N Points"
                     // message shows and the model requirement wins.
                     if (camera[0].points < model_lock[camera[0].player_model])
@@ -80,7 +80,7 @@ namespace Test_Multiplayer_Shooter
                 }
                 if (camera[1].active)
                 {
-                    spriteBatch.DrawString(font, camera[1].g.Gamertag, new Vector2(425, 50), Color.Green);
+                    spriteBatch.DrawString(font, camera[1].gamer.Gamertag, new Vector2(425, 50), Color.Green);
                     if (camera[1].points < model_lock[camera[1].player_model])
                     {
                         spriteBatch.DrawString(font, "Need " + model_lock[camera[1].player_model] + " Points", new Vector2(425, 150), Color.Red);
@@ -92,7 +92,7 @@ namespace Test_Multiplayer_Shooter
                 }
                 if (camera[2].active)
                 {
-                    spriteBatch.DrawString(font, camera[2].g.Gamertag, new Vector2(125, 200), Color.Green);
+                    spriteBatch.DrawString(font, camera[2].gamer.Gamertag, new Vector2(125, 200), Color.Green);
                     if (camera[2].points < model_lock[camera[2].player_model])
                     {
                         spriteBatch.DrawString(font, "Need " + model_lock[camera[2].player_model] + " Points", new Vector2(125, 300), Color.Red);
@@ -104,7 +104,7 @@ namespace Test_Multiplayer_Shooter
                 }
                 if (camera[3].active)
                 {
-                    spriteBatch.DrawString(font, camera[3].g.Gamertag, new Vector2(425, 200), Color.Green);
+                    spriteBatch.DrawString(font, camera[3].gamer.Gamertag, new Vector2(425, 200), Color.Green);
                     if (camera[3].points < model_lock[camera[3].player_model])
                     {
                         spriteBatch.DrawString(font, "Need " + model_lock[camera[3].player_model] + " Points", new Vector2(425, 300), Color.Red);
@@ -214,11 +214,11 @@ namespace Test_Multiplayer_Shooter
             {
                 spriteBatch.DrawString(font, "Ready Up to Start...", new Vector2(100,y), Color.White);
             }
-            // Only the first local gamer's ready state controls the auto-ready countdown; timerr
-            // is truncated to whole seconds.
+            // Only the first local gamer's ready state controls the auto-ready countdown, which is
+            // truncated to whole seconds.
             if(!trial_mode && !networkSession.LocalGamers[0].IsReady )
             {
-                spriteBatch.DrawString(font, "Auto-Ready in: "+ (int)timerr + " seconds." , new Vector2(100, y + font.LineSpacing), Color.White);
+                spriteBatch.DrawString(font, "Auto-Ready in: "+ (int)countdown + " seconds." , new Vector2(100, y + font.LineSpacing), Color.White);
             }
             spriteBatch.End();
         }
@@ -320,17 +320,17 @@ namespace Test_Multiplayer_Shooter
             }
         }
 
-        public void draw_player_stats(Camera camera1)
+        public void draw_player_stats(Camera viewer)
         {
             spriteBatch.Begin();
             // The arm crosshair is centred in this camera's viewport; for an 800 by 500 view and a
             // 40 pixel texture it lands at (380, 230), drawn at 15% opacity.
-            spriteBatch.Draw(arm, new Rectangle(camera1.viewport.Width / 2 - arm.Width / 2, camera1.viewport.Height / 2 - arm.Height / 2, arm.Width, arm.Height), Color.White * 0.15f);
+            spriteBatch.Draw(arm, new Rectangle(viewer.viewport.Width / 2 - arm.Width / 2, viewer.viewport.Height / 2 - arm.Height / 2, arm.Width, arm.Height), Color.White * 0.15f);
             for(int i = 0;i < 4; i++)
             {
                 // Gamertag matching is the only link between a network camera and its local slot,
                 // so two local viewports with the same tag would both apply here.
-                if ((gamer_viewports[i] != null)&&(camera1.g.Gamertag == gamer_viewports[i].Gamertag))
+                if ((gamer_viewports[i] != null)&&(viewer.gamer.Gamertag == gamer_viewports[i].Gamertag))
                 {
                     if (!camera[i].active)
                     {
@@ -342,11 +342,11 @@ namespace Test_Multiplayer_Shooter
                         // The overlay shows only while another player holds the active power: no
                         // power is on the field, this camera does not own it, and the type selects
                         // the effect (6 a near opaque red, 9 the slow tint).
-                        if (!camera1.has_power && !power_available && power_type == 6)
+                        if (!viewer.has_power && !power_available && power_type == 6)
                         {
                             spriteBatch.Draw(bloodred, new Rectangle(0, 0, 800, 500), Color.White * 0.85f);
                         }
-                        if (!camera1.has_power && !power_available && power_type == 9)
+                        if (!viewer.has_power && !power_available && power_type == 9)
                         {
                             spriteBatch.Draw(slow, new Rectangle(0, 0, 800, 500), Color.White * 0.35f);
                         }
@@ -355,23 +355,23 @@ namespace Test_Multiplayer_Shooter
             }
             spriteBatch.End();
         }
-        public void draw_name(Camera camera1, Camera camera2)
+        public void draw_name(Camera player, Camera viewer)
         {
             // The position is projected into the viewer's viewport, which returns screen
             // coordinates; subtracting the viewport origin below turns them into coordinates local
             // to that split screen pane.
-            Vector3 camera1_screenPos = camera2.viewport.Project(camera1.cameraPosition, camera2.projection, camera2.view, Matrix.Identity);
-            int font_width_offset = (int)font.MeasureString(camera1.g.Gamertag).X / 2;
+            Vector3 player_screenPos = viewer.viewport.Project(player.cameraPosition, viewer.projection, viewer.view, Matrix.Identity);
+            int font_width_offset = (int)font.MeasureString(player.gamer.Gamertag).X / 2;
             // Lifting the label three text heights places it above the model's head instead of
             // over its centre.
-            int font_height_offset = (int)font.MeasureString(camera1.g.Gamertag).Y * 3;
+            int font_height_offset = (int)font.MeasureString(player.gamer.Gamertag).Y * 3;
             GraphicsDevice.BlendState = BlendState.AlphaBlend;
             GraphicsDevice.DepthStencilState = DepthStencilState.None;
             GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
             GraphicsDevice.SamplerStates[0] = SamplerState.LinearClamp;
 
             spriteBatch.Begin();
-            spriteBatch.DrawString(font, camera1.g.Gamertag, new Vector2((int)camera1_screenPos.X - font_width_offset - camera2.viewport.X, (int)camera1_screenPos.Y - font_height_offset - camera2.viewport.Y), Color.White);
+            spriteBatch.DrawString(font, player.gamer.Gamertag, new Vector2((int)player_screenPos.X - font_width_offset - viewer.viewport.X, (int)player_screenPos.Y - font_height_offset - viewer.viewport.Y), Color.White);
             spriteBatch.End();
             // Sprite drawing leaves alpha blend and no depth; restoring opaque, depth and wrap
             // sampling is required before the next model draw or 3D geometry sorts and tiles
@@ -383,12 +383,12 @@ namespace Test_Multiplayer_Shooter
         }
 
 
-        public void draw_player(Camera camera1, Camera camera2)
+        public void draw_player(Camera player, Camera viewer)
         {
             // A 4 unit cube around the player is tested against the frustum so off screen players
             // skip both the name and the model draw.
-            cube_bound.Min = new Vector3(camera1.cameraPosition.X - 2, camera1.cameraPosition.Y - 2, camera1.cameraPosition.Z - 2);
-            cube_bound.Max = new Vector3(camera1.cameraPosition.X + 2, camera1.cameraPosition.Y + 2, camera1.cameraPosition.Z + 2);
+            cube_bound.Min = new Vector3(player.cameraPosition.X - 2, player.cameraPosition.Y - 2, player.cameraPosition.Z - 2);
+            cube_bound.Max = new Vector3(player.cameraPosition.X + 2, player.cameraPosition.Y + 2, player.cameraPosition.Z + 2);
             if (Frustum.Contains(cube_bound) != ContainmentType.Disjoint)
             {
                 bool is_me = false;
@@ -398,11 +398,11 @@ namespace Test_Multiplayer_Shooter
                     // skin changes in the menu show in game; a dead local player is not drawn.
                     for (int i = 0; i < 4; i++)
                     {
-                        if (gamer_viewports[i] != null && camera1.g.Gamertag == gamer_viewports[i].Gamertag)
+                        if (gamer_viewports[i] != null && player.gamer.Gamertag == gamer_viewports[i].Gamertag)
                         {
-                            camera1.player_model = camera[i].player_model;
-                            camera1.player_skin = camera[i].player_skin;
-                            if (!camera1.active)
+                            player.player_model = camera[i].player_model;
+                            player.player_skin = camera[i].player_skin;
+                            if (!player.active)
                             {
                                 is_me = true;
                             }
@@ -413,20 +413,20 @@ namespace Test_Multiplayer_Shooter
                 {
                     // Power type 2 held by someone else makes other players render with the
                     // transparent texture and without a name tag.
-                    if (!tutorial && !power_available && power_type == 2 && !camera2.has_power)
+                    if (!tutorial && !power_available && power_type == 2 && !viewer.has_power)
                     {
                         // The model is turned 180 degrees, pitched, stood upright by a 90 degree X
                         // turn, yawed, moved to the camera and lowered one unit so the eye sits
                         // above the body.
-                        DrawModel(player_model[camera1.player_model], Matrix.Identity * (Matrix.CreateRotationY(3.14f) * Matrix.CreateRotationX(camera1.updownRot) * Matrix.CreateRotationX(1.57f) * Matrix.CreateRotationY(camera1.leftrightRot) * Matrix.CreateTranslation(camera1.cameraPosition)) * Matrix.CreateTranslation(new Vector3(0, -1, 0)), camera2.view, camera2.projection, transparent_block,1);
+                        DrawModel(player_model[player.player_model], Matrix.Identity * (Matrix.CreateRotationY(3.14f) * Matrix.CreateRotationX(player.updownRot) * Matrix.CreateRotationX(1.57f) * Matrix.CreateRotationY(player.leftrightRot) * Matrix.CreateTranslation(player.cameraPosition)) * Matrix.CreateTranslation(new Vector3(0, -1, 0)), viewer.view, viewer.projection, transparent_block,1);
                     }
                     else
                     {
                         if (!tutorial)
                         {
-                            draw_name(camera1, camera2);
+                            draw_name(player, viewer);
                         }
-                        DrawModel(player_model[camera1.player_model], Matrix.Identity * (Matrix.CreateRotationY(3.14f) * Matrix.CreateRotationX(camera1.updownRot) * Matrix.CreateRotationX(1.57f) * Matrix.CreateRotationY(camera1.leftrightRot) * Matrix.CreateTranslation(camera1.cameraPosition)) * Matrix.CreateTranslation(new Vector3(0, -1, 0)), camera2.view, camera2.projection, player_skin[camera1.player_skin],1);
+                        DrawModel(player_model[player.player_model], Matrix.Identity * (Matrix.CreateRotationY(3.14f) * Matrix.CreateRotationX(player.updownRot) * Matrix.CreateRotationX(1.57f) * Matrix.CreateRotationY(player.leftrightRot) * Matrix.CreateTranslation(player.cameraPosition)) * Matrix.CreateTranslation(new Vector3(0, -1, 0)), viewer.view, viewer.projection, player_skin[player.player_skin],1);
                     }
                 }
             }

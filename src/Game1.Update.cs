@@ -31,10 +31,10 @@ namespace Test_Multiplayer_Shooter
             // content loads. game_load flips only after every asset below is loaded.
             if (!game_load)
             {
-                game_load2 += 1;
-                // Assets load on the fourth call to Update (game_load2 reaches 4), all in a single
+                load_frames += 1;
+                // Assets load on the fourth call to Update (load_frames reaches 4), all in a single
                 // frame.
-                if (game_load2 > 3)
+                if (load_frames > 3)
                 {
                     slow = Content.Load<Texture2D>("slow");
                     title = Content.Load<Texture2D>("title");
@@ -234,21 +234,21 @@ namespace Test_Multiplayer_Shooter
                         GameLoadRequested = false;
                     }
                 }
-                // check is true only while a storage selector is still open. All input and game
-                // logic pauses until it completes.
-                bool check = false;
+                // selector_open is true only while a storage selector is still open. All input and
+                // game logic pauses until it completes.
+                bool selector_open = false;
                 if (result != null)
                 {
                     if (!result.IsCompleted)
                     {
-                        check = true;
+                        selector_open = true;
                     }
                     else
                     {
-                        check = false;
+                        selector_open = false;
                     }
                 }
-                if (!check)
+                if (!selector_open)
                 {
                     // Pad state is sampled once per frame for each active camera. Input is frozen
                     // while a tutorial message is showing, so the Y press that dismisses it does
@@ -620,10 +620,10 @@ namespace Test_Multiplayer_Shooter
                             camera[1].active = false;
                             camera[2].active = false;
                             camera[3].active = false;
-                            camera[0].g = null;
-                            camera[1].g = null;
-                            camera[2].g = null;
-                            camera[3].g = null;
+                            camera[0].gamer = null;
+                            camera[1].gamer = null;
+                            camera[2].gamer = null;
+                            camera[3].gamer = null;
                             firstPlayer = false;
                             secondPlayer = false;
                             thirdPlayer = false;
@@ -652,7 +652,7 @@ namespace Test_Multiplayer_Shooter
                                 // is checked first.
                                 if (g != null)
                                 {
-                                    camera[nextPlayer].g = g;
+                                    camera[nextPlayer].gamer = g;
                                     camera[nextPlayer].active = true;
                                     camera[nextPlayer].which = PlayerIndex.One;
                                     if (nextPlayer == 0)
@@ -681,7 +681,7 @@ namespace Test_Multiplayer_Shooter
                                 SignedInGamer g = Gamer.SignedInGamers[PlayerIndex.Two];
                                 if (g != null)
                                 {
-                                    camera[nextPlayer].g = g;
+                                    camera[nextPlayer].gamer = g;
                                     camera[nextPlayer].active = true;
                                     camera[nextPlayer].which = PlayerIndex.Two;
                                     if (nextPlayer == 0)
@@ -708,7 +708,7 @@ namespace Test_Multiplayer_Shooter
                                 SignedInGamer g = Gamer.SignedInGamers[PlayerIndex.Three];
                                 if (g != null)
                                 {
-                                    camera[nextPlayer].g = g;
+                                    camera[nextPlayer].gamer = g;
                                     camera[nextPlayer].active = true;
                                     camera[nextPlayer].which = PlayerIndex.Three;
                                     if (nextPlayer == 0)
@@ -735,7 +735,7 @@ namespace Test_Multiplayer_Shooter
                                 SignedInGamer g = Gamer.SignedInGamers[PlayerIndex.Four];
                                 if (g != null)
                                 {
-                                    camera[nextPlayer].g = g;
+                                    camera[nextPlayer].gamer = g;
                                     camera[nextPlayer].active = true;
                                     camera[nextPlayer].which = PlayerIndex.Four;
                                     if (nextPlayer == 0)
@@ -781,7 +781,7 @@ namespace Test_Multiplayer_Shooter
                         // message.
                         for (int i = 0; i < gamer_viewports.Count(); i += 1)
                         {
-                            if (camera[i].g != null && camera[i].previous.Buttons.Y == ButtonState.Released && camera[i].current.Buttons.Y == ButtonState.Pressed)
+                            if (camera[i].gamer != null && camera[i].previous.Buttons.Y == ButtonState.Released && camera[i].current.Buttons.Y == ButtonState.Pressed)
                             {
                                 if (camera[i].inverted == true)
                                 {
@@ -794,7 +794,7 @@ namespace Test_Multiplayer_Shooter
                             }
                             // Releasing the left trigger cycles rotation speed upward in 0.01
                             // steps. Once it passes 0.065 it wraps back to 0.025.
-                            if (camera[i].g != null && camera[i].previous.Triggers.Left > .25f && camera[i].current.Triggers.Left <= .25f)
+                            if (camera[i].gamer != null && camera[i].previous.Triggers.Left > .25f && camera[i].current.Triggers.Left <= .25f)
                             {
                                 if (camera[i].rotationSpeed > .065f)
                                 {
@@ -805,7 +805,7 @@ namespace Test_Multiplayer_Shooter
                                     camera[i].rotationSpeed += .01f;
                                 }
                             }
-                            if (camera[i].g != null && camera[i].previous.Buttons.X == ButtonState.Released && camera[i].current.Buttons.X == ButtonState.Pressed && !Guide.IsVisible)
+                            if (camera[i].gamer != null && camera[i].previous.Buttons.X == ButtonState.Released && camera[i].current.Buttons.X == ButtonState.Pressed && !Guide.IsVisible)
                             {
                                 // The compose-message guide can throw, for example when it is
                                 // already open. Failures are swallowed so the menu keeps running.
@@ -814,8 +814,8 @@ namespace Test_Multiplayer_Shooter
                                     SignedInGamer g = Gamer.SignedInGamers[camera[i].which];
                                     if ((!g.IsGuest && g.IsSignedInToLive) && g.Privileges.AllowOnlineSessions == true)
                                     {
-                                        string c = "Hey, I just downloaded Block King (Indie Game). It's insane... you shoot the ground out from under people to kill them with up to 8 people at once! Let me know when you have the game and we can play it together.";
-                                        Guide.ShowComposeMessage(camera[i].which, c, null);
+                                        string message = "Hey, I just downloaded Block King (Indie Game). It's insane... you shoot the ground out from under people to kill them with up to 8 people at once! Let me know when you have the game and we can play it together.";
+                                        Guide.ShowComposeMessage(camera[i].which, message, null);
                                     }
                                 }
                                 catch
@@ -834,9 +834,9 @@ namespace Test_Multiplayer_Shooter
                                 {
                                     for (int i2 = 0; i2 < 4; i2 += 1)
                                     {
-                                        if (camera[i2].g != null)
+                                        if (camera[i2].gamer != null)
                                         {
-                                            if (camera[i2].g.Gamertag == cur_g.Gamertag)
+                                            if (camera[i2].gamer.Gamertag == cur_g.Gamertag)
                                             {
                                                 new_player = true;
                                                 break;
@@ -868,10 +868,10 @@ namespace Test_Multiplayer_Shooter
                                     gamer_viewports[1] = null;
                                     gamer_viewports[2] = null;
                                     gamer_viewports[3] = null;
-                                    camera[0].g = null;
-                                    camera[1].g = null;
-                                    camera[2].g = null;
-                                    camera[3].g = null;
+                                    camera[0].gamer = null;
+                                    camera[1].gamer = null;
+                                    camera[2].gamer = null;
+                                    camera[3].gamer = null;
                                     camera[0].inverted = false;
                                     camera[1].inverted = false;
                                     camera[2].inverted = false;
@@ -987,7 +987,7 @@ namespace Test_Multiplayer_Shooter
                         {
                             // The lobby ready timer is refilled every frame during skin selection,
                             // so its countdown starts fresh when the lobby opens.
-                            timerr = max_timerr;
+                            countdown = max_countdown;
                             handle_skin_selection_Input();
                         }
                         else
@@ -1002,9 +1002,9 @@ namespace Test_Multiplayer_Shooter
                                     {
                                         if (!networkSession.LocalGamers[0].IsReady)
                                         {
-                                            elapsedr = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                                            timerr -= elapsedr;
-                                            if (timerr <= 0)
+                                            elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                                            countdown -= elapsed;
+                                            if (countdown <= 0)
                                             {
                                                 foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
                                                 {
@@ -1076,7 +1076,7 @@ namespace Test_Multiplayer_Shooter
                                                         flying_bullets.Add(new_flying_bullet);
                                                     }
                                                 }
-                                                bool check_back = false;
+                                                bool bullet_hit = false;
                                                 // Each frame removes at most one bullet, whether it
                                                 // fell past -100 or hit something, because the loop
                                                 // breaks after any removal. That keeps the indices
@@ -1102,38 +1102,38 @@ namespace Test_Multiplayer_Shooter
                                                             {
                                                                 // A new Random per hit is seeded from the clock.
                                                                 // Hits in the same tick can get identical offsets.
-                                                                Random c1 = new Random();
+                                                                Random random = new Random();
                                                                 int pos_x = 0;
                                                                 int pos_z = 0;
                                                                 int pos_r = 0;
-                                                                pos_x = c1.Next(-5, 6);
-                                                                pos_z = c1.Next(-5, 6);
-                                                                pos_r = c1.Next(-7, 7);
+                                                                pos_x = random.Next(-5, 6);
+                                                                pos_z = random.Next(-5, 6);
+                                                                pos_r = random.Next(-7, 7);
                                                                 Particle new_particle = new Particle(2, breaker, new Vector3(flying_blocks[i2].pos.X + pos_x * .1f, flying_blocks[i2].pos.Y + 1, flying_blocks[i2].pos.Z + pos_z * .1f), flying_bullets[i].leftrightRot + pos_r * .1f, flying_bullets[i].updownRot, flying_blocks[i2].texture);
                                                                 particles.Add(new_particle);
-                                                                pos_x = c1.Next(-5, 6);
-                                                                pos_z = c1.Next(-5, 6);
-                                                                pos_r = c1.Next(-7, 7);
+                                                                pos_x = random.Next(-5, 6);
+                                                                pos_z = random.Next(-5, 6);
+                                                                pos_r = random.Next(-7, 7);
                                                                 new_particle = new Particle(2, breaker, new Vector3(flying_blocks[i2].pos.X + pos_x * .1f, flying_blocks[i2].pos.Y + 1, flying_blocks[i2].pos.Z + pos_z * .1f), flying_bullets[i].leftrightRot + pos_r * .1f, flying_bullets[i].updownRot, flying_blocks[i2].texture);
                                                                 particles.Add(new_particle);
-                                                                pos_x = c1.Next(-5, 6);
-                                                                pos_z = c1.Next(-5, 6);
-                                                                pos_r = c1.Next(-7, 7);
+                                                                pos_x = random.Next(-5, 6);
+                                                                pos_z = random.Next(-5, 6);
+                                                                pos_r = random.Next(-7, 7);
                                                                 new_particle = new Particle(4, breaker, new Vector3(flying_blocks[i2].pos.X + pos_x * .1f, flying_blocks[i2].pos.Y - 1, flying_blocks[i2].pos.Z + pos_z * .1f), flying_bullets[i].leftrightRot + pos_r * .1f, 0, flying_blocks[i2].texture);
                                                                 particles.Add(new_particle);
-                                                                pos_x = c1.Next(-5, 6);
-                                                                pos_z = c1.Next(-5, 6);
-                                                                pos_r = c1.Next(-7, 7);
+                                                                pos_x = random.Next(-5, 6);
+                                                                pos_z = random.Next(-5, 6);
+                                                                pos_r = random.Next(-7, 7);
                                                                 new_particle = new Particle(4, breaker, new Vector3(flying_blocks[i2].pos.X + pos_z * .1f, flying_blocks[i2].pos.Y - 1, flying_blocks[i2].pos.Z + pos_x * .1f), flying_bullets[i].leftrightRot + pos_r * .1f, 0, flying_blocks[i2].texture);
                                                                 particles.Add(new_particle);
                                                             }
                                                             sounds[2].Play();
                                                             flying_blocks.Remove(flying_blocks[i2]);
-                                                            check_back = true;
+                                                            bullet_hit = true;
                                                             break;
                                                         }
                                                     }
-                                                    if (check_back)
+                                                    if (bullet_hit)
                                                     {
                                                         flying_bullets.Remove(flying_bullets[i]);
                                                         break;
@@ -1145,17 +1145,16 @@ namespace Test_Multiplayer_Shooter
                                                 // random X of -10..10.
                                                 if (score % 500 == 0)
                                                 {
-                                                    int new_right = 0;
-                                                    Random new_y = new Random();
-                                                    new_right = new_y.Next(0, blocktexture.Count());
-                                                    int new_x = new_y.Next(-10, 11);
+                                                    Random random = new Random();
+                                                    int wave_texture = random.Next(0, blocktexture.Count());
+                                                    int new_x = random.Next(-10, 11);
                                                     for (int i = -5; i < 6; i += 1)
                                                     {
                                                         for (int z = -3; z < 4; z += 1)
                                                         {
                                                             if ((i % 2) == 0 && (z % 2) == 0)
                                                             {
-                                                                Block new_block = new Block(model, new Vector3(i + (new_x), -100, z), blocktexture[new_right]);
+                                                                Block new_block = new Block(model, new Vector3(i + (new_x), -100, z), blocktexture[wave_texture]);
                                                                 flying_blocks.Add(new_block);
                                                             }
                                                         }
@@ -1171,8 +1170,8 @@ namespace Test_Multiplayer_Shooter
                                                 else
                                                 {
                                                     next_block = 10;
-                                                    Random new_b = new Random();
-                                                    Block new_block = new Block(model, new Vector3(new_b.Next(-10, 11), -100, new_b.Next(-3, 4)), blocktexture[new_b.Next(0, blocktexture.Count())]);
+                                                    Random random = new Random();
+                                                    Block new_block = new Block(model, new Vector3(random.Next(-10, 11), -100, random.Next(-3, 4)), blocktexture[random.Next(0, blocktexture.Count())]);
                                                     flying_blocks.Add(new_block);
                                                 }
                                                 for (int i = 0; i < flying_blocks.Count; i += 1)
@@ -1378,7 +1377,7 @@ namespace Test_Multiplayer_Shooter
                                             // writes happen once per frame, on the first eligible
                                             // local gamer. The flag stops a second local gamer
                                             // from repeating them.
-                                            bool hasManipulatedArmor = false;
+                                            bool received_data = false;
                                             if (!trial_mode)
                                             {
                                                 timer += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -1401,10 +1400,10 @@ namespace Test_Multiplayer_Shooter
                                             {
                                                 if (trial_mode || ((!gamer.IsGuest && gamer.SignedInGamer.IsSignedInToLive) && gamer.SignedInGamer.Privileges.AllowOnlineSessions == true))
                                                 {
-                                                    if (!hasManipulatedArmor && !trial_mode)
+                                                    if (!received_data && !trial_mode)
                                                     {
                                                         ReceiveNetworkData(gamer, gameTime);
-                                                        hasManipulatedArmor = true;
+                                                        received_data = true;
                                                         // Sends go out at a fixed interval (delay), not
                                                         // every frame. timer keeps the remainder, so the
                                                         // rate does not drift.
@@ -1443,53 +1442,53 @@ namespace Test_Multiplayer_Shooter
                                                             }
                                                         }
                                                     }
-                                                    Camera last = gamer.Tag as Camera;
-                                                    if (last != null)
+                                                    Camera cam = gamer.Tag as Camera;
+                                                    if (cam != null)
                                                     {
-                                                        if (last.active)
+                                                        if (cam.active)
                                                         {
                                                             // Under power type 9, once someone else holds it,
                                                             // every active player who does not have it is set to
                                                             // movement speed 1.25.
-                                                            if ((!power_available && !last.has_power) && power_type == 9)
+                                                            if ((!power_available && !cam.has_power) && power_type == 9)
                                                             {
-                                                                last.movement_speed = 1.25f;
+                                                                cam.movement_speed = 1.25f;
                                                             }
-                                                            last.Jump_Update();
-                                                            check_movement(last);
-                                                            last.Update(gameTime);
+                                                            cam.Jump_Update();
+                                                            check_movement(cam);
+                                                            cam.Update(gameTime);
                                                             if (power_available)
                                                             {
-                                                                if (last.cameraPosition.Y > power_pos.Y - 2 && last.cameraPosition.Y < power_pos.Y + 2 && last.cameraPosition.X >= power_pos.X - 2 && last.cameraPosition.X <= power_pos.X + 2 && last.cameraPosition.Z >= power_pos.Z - 2 && last.cameraPosition.Z <= power_pos.Z + 2)
+                                                                if (cam.cameraPosition.Y > power_pos.Y - 2 && cam.cameraPosition.Y < power_pos.Y + 2 && cam.cameraPosition.X >= power_pos.X - 2 && cam.cameraPosition.X <= power_pos.X + 2 && cam.cameraPosition.Z >= power_pos.Z - 2 && cam.cameraPosition.Z <= power_pos.Z + 2)
                                                                 {
                                                                     if (power_type == 3)
                                                                     {
-                                                                        last.jumping = last.jump_max * 6;
-                                                                        last.updownRot = -1.3f;
-                                                                        last.falling = false;
+                                                                        cam.jumping = cam.jump_max * 6;
+                                                                        cam.updownRot = -1.3f;
+                                                                        cam.falling = false;
                                                                         sounds[0].Play();
                                                                     }
                                                                     power_available = false;
-                                                                    last.has_power = true;
+                                                                    cam.has_power = true;
                                                                     power_sounds[power_type].Play();
                                                                 }
                                                             }
-                                                            if (!last.play_death_sound)
+                                                            if (!cam.play_death_sound)
                                                             {
                                                                 // The death sound plays once, when the player drops
                                                                 // past -6. Elimination comes later, below -50.
-                                                                if (last.cameraPosition.Y <= -6)
+                                                                if (cam.cameraPosition.Y <= -6)
                                                                 {
-                                                                    last.play_death_sound = true;
+                                                                    cam.play_death_sound = true;
                                                                     sounds[5].Play();
                                                                 }
                                                             }
                                                             // Below -50 the player is out. Their is_alive entry
                                                             // is matched by gamertag, so duplicate gamertags
                                                             // would mark only the first.
-                                                            if (last.cameraPosition.Y < -50 && last.active)
+                                                            if (cam.cameraPosition.Y < -50 && cam.active)
                                                             {
-                                                                last.active = false;
+                                                                cam.active = false;
                                                                 for (int v = 0; v < gamer_tag.Count; v += 1)
                                                                 {
                                                                     if (gamer_tag[v] == gamer.Gamertag)
@@ -1498,7 +1497,7 @@ namespace Test_Multiplayer_Shooter
                                                                         break;
                                                                     }
                                                                 }
-                                                                Particle new_particle = new Particle(0, null, last.cameraPosition, 0, 0, null);
+                                                                Particle new_particle = new Particle(0, null, cam.cameraPosition, 0, 0, null);
                                                                 particles.Add(new_particle);
                                                             }
                                                         }
@@ -1506,29 +1505,29 @@ namespace Test_Multiplayer_Shooter
                                                         {
                                                             // An eliminated player becomes a free camera,
                                                             // confined to a box of ±100 on X and Z and ±50 on Y.
-                                                            if (last.cameraPosition.Y < -50)
+                                                            if (cam.cameraPosition.Y < -50)
                                                             {
-                                                                last.cameraPosition.Y = -50;
+                                                                cam.cameraPosition.Y = -50;
                                                             }
-                                                            if (last.cameraPosition.Y > 50)
+                                                            if (cam.cameraPosition.Y > 50)
                                                             {
-                                                                last.cameraPosition.Y = 50;
+                                                                cam.cameraPosition.Y = 50;
                                                             }
-                                                            if (last.cameraPosition.X > 100)
+                                                            if (cam.cameraPosition.X > 100)
                                                             {
-                                                                last.cameraPosition.X = 100;
+                                                                cam.cameraPosition.X = 100;
                                                             }
-                                                            if (last.cameraPosition.X < -100)
+                                                            if (cam.cameraPosition.X < -100)
                                                             {
-                                                                last.cameraPosition.X = -100;
+                                                                cam.cameraPosition.X = -100;
                                                             }
-                                                            if (last.cameraPosition.Z > 100)
+                                                            if (cam.cameraPosition.Z > 100)
                                                             {
-                                                                last.cameraPosition.Z = 100;
+                                                                cam.cameraPosition.Z = 100;
                                                             }
-                                                            if (last.cameraPosition.Z < -100)
+                                                            if (cam.cameraPosition.Z < -100)
                                                             {
-                                                                last.cameraPosition.Z = -100;
+                                                                cam.cameraPosition.Z = -100;
                                                             }
                                                         }
                                                         // Per-player packet: an optional HasPower marker,
@@ -1537,20 +1536,20 @@ namespace Test_Multiplayer_Shooter
                                                         // field order.
                                                         if (!trial_mode && timer >= delay)
                                                         {
-                                                            if (last.has_power)
+                                                            if (cam.has_power)
                                                             {
                                                                 packetWriter.Write((byte)DataType.HasPower);
                                                             }
                                                             packetWriter.Write((byte)DataType.CameraPosition);
-                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.X).PackedValue);
-                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.Y).PackedValue);
-                                                            packetWriter.Write(new HalfSingle(last.cameraPosition.Z).PackedValue);
+                                                            packetWriter.Write(new HalfSingle(cam.cameraPosition.X).PackedValue);
+                                                            packetWriter.Write(new HalfSingle(cam.cameraPosition.Y).PackedValue);
+                                                            packetWriter.Write(new HalfSingle(cam.cameraPosition.Z).PackedValue);
 
-                                                            packetWriter.Write((byte)(last.leftrightRot * 256 / MathHelper.TwoPi));
-                                                            packetWriter.Write((byte)(last.updownRot * 256 / MathHelper.TwoPi));
-                                                            packetWriter.Write(last.active ? (byte)1 : (byte)0);
-                                                            packetWriter.Write((byte)last.player_model);
-                                                            packetWriter.Write((byte)last.player_skin);
+                                                            packetWriter.Write((byte)(cam.leftrightRot * 256 / MathHelper.TwoPi));
+                                                            packetWriter.Write((byte)(cam.updownRot * 256 / MathHelper.TwoPi));
+                                                            packetWriter.Write(cam.active ? (byte)1 : (byte)0);
+                                                            packetWriter.Write((byte)cam.player_model);
+                                                            packetWriter.Write((byte)cam.player_skin);
                                                             gamer.SendData(packetWriter, SendDataOptions.None);
                                                         }
                                                     }
@@ -1581,7 +1580,7 @@ namespace Test_Multiplayer_Shooter
                                             {
                                                 // Ten seconds on the results screen, unless Back
                                                 // ends it sooner.
-                                                timerr = 10;
+                                                countdown = 10;
                                                 new_unlock = false;
                                                 for (int i = 0; i < 4; i += 1)
                                                 {
@@ -1638,9 +1637,9 @@ namespace Test_Multiplayer_Shooter
                                                 }
                                             }
                                             check_unlock = true;
-                                            elapsedr = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                                            timerr -= elapsedr;
-                                            if (GamePad.GetState(camera[0].which).Buttons.Back == ButtonState.Pressed || timerr <= 0)
+                                            elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                                            countdown -= elapsed;
+                                            if (GamePad.GetState(camera[0].which).Buttons.Back == ButtonState.Pressed || countdown <= 0)
                                             {
                                                 // Only the first active local camera is credited as
                                                 // winner and given starting_players × 4 points (× 8
@@ -1751,7 +1750,7 @@ namespace Test_Multiplayer_Shooter
                                     selectedSessionIndex = 0;
                                     if (availableSessions.Count > 0)
                                     {
-                                        float time_example = 30000;
+                                        float best_roundtrip = 30000;
                                         for (int i = 0; i < availableSessions.Count; i += 1)
                                         {
                                             // Picks an open session with room for our local
@@ -1759,11 +1758,11 @@ namespace Test_Multiplayer_Shooter
                                             // time and stops early at 200 ms or less.
                                             if (availableSessions[i].CurrentGamerCount <= (8 - nextPlayer))
                                             {
-                                                if (time_example > availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds)
+                                                if (best_roundtrip > availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds)
                                                 {
                                                     selectedSessionIndex = i;
-                                                    time_example = (float)availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds;
-                                                    if (time_example <= 200)
+                                                    best_roundtrip = (float)availableSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds;
+                                                    if (best_roundtrip <= 200)
                                                     {
                                                         break;
                                                     }

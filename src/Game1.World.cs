@@ -253,7 +253,7 @@ namespace Test_Multiplayer_Shooter
                     // stops this scan.
                     if (camera.has_power && power_type == 5)
                     {
-                        newbullet.inv = true;
+                        newbullet.piercing = true;
                     }
                     bullets.Add(newbullet);
                     sounds[1].Play();
@@ -347,7 +347,7 @@ namespace Test_Multiplayer_Shooter
                                         // The break sound plays on every hit, even when no
                                         // fragments are spawned.
                                         sounds[2].Play();
-                                        if (bullets[v].inv == false)
+                                        if (bullets[v].piercing == false)
                                             bullets.Remove(bullets[v]);
 
                                         bl.active = false;

@@ -28,9 +28,9 @@ namespace Test_Multiplayer_Shooter
         bool tutorial = false;
         bool check_tutorial = false;
         Texture2D slow;
-        float timerr = 0;
-        float elapsedr =0;
-        float max_timerr=30;
+        float countdown = 0;
+        float elapsed =0;
+        float max_countdown=30;
         public int keep_sending =0;
         public int keep_sending_max = 5;
         Texture2D graphic_unlock;
@@ -154,7 +154,7 @@ namespace Test_Multiplayer_Shooter
         Texture2D[] blocktexture = new Texture2D[6];
 
         bool game_load= false;
-        int game_load2 = 0;
+        int load_frames = 0;
         Texture2D title;
         Texture2D a_button;
         float rotate_title = 0;
@@ -255,7 +255,7 @@ namespace Test_Multiplayer_Shooter
            
             //Save stores player's gamer tag & total points acquired
             
-            Save.gamer_tag = c.g.Gamertag;
+            Save.gamer_tag = c.gamer.Gamertag;
             Save.points = c.points;
 
             Stream stream = container.CreateFile("KB_Points");

@@ -74,7 +74,7 @@ namespace Test_Multiplayer_Shooter.Tests
 
                 yield return run.Join(PlayerIndex.Two);
                 Assert.Equal(2, run.Get<int>("nextPlayer"));
-                Assert.Equal("Player 2", run.Camera(1).g.Gamertag);
+                Assert.Equal("Player 2", run.Camera(1).gamer.Gamertag);
                 Assert.False(run.Camera(1).inverted);
             }
         }

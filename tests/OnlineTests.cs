@@ -34,7 +34,7 @@ namespace Test_Multiplayer_Shooter.Tests
                 Assert.InRange(run.Get<int>("score"), 25, 35);
                 Assert.False(session.LocalGamers[0].IsReady);
                 // The countdown is down to its last moment.
-                run.Set("timerr", 0f);
+                run.Set("countdown", 0f);
                 yield return 1;
                 Assert.True(session.LocalGamers[0].IsReady);
                 Assert.Equal(NetworkSessionState.Lobby, session.SessionState);

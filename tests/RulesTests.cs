@@ -65,13 +65,13 @@ namespace Test_Multiplayer_Shooter.Tests
                 yield return 1;
                 GameRun.Pad(PlayerIndex.One);
                 Assert.Equal(3, bullets.Count);
-                Assert.All(bullets, b => Assert.False(b.inv));
+                Assert.All(bullets, b => Assert.False(b.piercing));
                 yield return 30;
                 run.Set("power_type", 5);
                 GameRun.Pad(PlayerIndex.One, rightTrigger: 1);
                 yield return 1;
                 GameRun.Pad(PlayerIndex.One);
-                Assert.True(bullets.Single().inv);
+                Assert.True(bullets.Single().piercing);
 
                 run.Set("power_type", 3);
                 run.Set("power_available", true);

@@ -11,7 +11,7 @@ namespace Test_Multiplayer_Shooter.Tests
 {
     public class LocalPlayTests
     {
-        // Job 4: offline profiles cannot go online, so Start shows the warning; Back there drops
+        // Offline profiles cannot go online, so Start shows the warning; Back there drops
         // every join, A goes on to local mode.
         [Fact]
         public void Offline_profiles_get_the_warning_where_Back_drops_joins_and_A_plays_locally()
@@ -51,7 +51,7 @@ namespace Test_Multiplayer_Shooter.Tests
             }
         }
 
-        // Job 5: the left stick cycles models (X) and skins (Y) with wrap-around; in the full
+        // The left stick cycles models (X) and skins (Y) with wrap-around; in the full
         // version Start drops a choice the player has not the points for.
         [Fact]
         public void Sticks_cycle_models_and_skins_and_Start_drops_locked_ones_in_the_full_version()
@@ -89,7 +89,7 @@ namespace Test_Multiplayer_Shooter.Tests
             }
         }
 
-        // Job 6: two local players ready up in the Local lobby, the host starts, the level comes
+        // Two local players ready up in the Local lobby, the host starts, the level comes
         // from the session's properties, a player who falls below -50 is out, the results follow
         // and Back returns to the menu.
         [Fact]

@@ -10,7 +10,7 @@ namespace Test_Multiplayer_Shooter.Tests
 {
     public class MenuTests
     {
-        // Job 1: "Loading Cubes..." first, then every asset loads and the title menu draws.
+        // "Loading Cubes..." first, then every asset loads and the title menu draws.
         [Fact]
         public void Start_loads_every_asset_and_draws_the_title_menu()
         {
@@ -46,7 +46,7 @@ namespace Test_Multiplayer_Shooter.Tests
             }
         }
 
-        // Job 2: A signs in a profile and joins its slot; Y inverts look, LT cycles sensitivity,
+        // A signs in a profile and joins its slot; Y inverts look, LT cycles sensitivity,
         // X (tell a friend) does nothing offline.
         [Fact]
         public void A_joins_a_slot_and_Y_LT_X_set_that_players_options()

@@ -14,7 +14,7 @@ namespace Test_Multiplayer_Shooter.Tests
 {
     public class OnlineTests
     {
-        // Job 7: with no session to find, the full version hosts a PlayerMatch session; alone in
+        // With no session to find, the full version hosts a PlayerMatch session; alone in
         // its lobby the falling-blocks mini-game runs, the countdown readies the gamer, B leaves.
         [Fact]
         public void Alone_the_game_hosts_plays_the_mini_game_auto_readies_and_leaves_with_B()
@@ -52,7 +52,7 @@ namespace Test_Multiplayer_Shooter.Tests
             }
         }
 
-        // Jobs 8 and 9: a rival session joins the game's online session; camera and broken-block
+        // A rival session joins the game's online session; camera and broken-block
         // packets reach the game, the game's camera packet reaches the rival, the rival's fall
         // ends the match with points and the unlock notice, a packet from the rival after it left is
         // dropped, and the winner's points are saved.
@@ -134,7 +134,7 @@ namespace Test_Multiplayer_Shooter.Tests
             }
         }
 
-        // Job 9: joining with a LIVE profile in the full version picks the storage device and
+        // Joining with a LIVE profile in the full version picks the storage device and
         // loads the points saved there.
         [Fact]
         public void Joining_loads_the_points_saved_on_the_storage_device()

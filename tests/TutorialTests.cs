@@ -8,7 +8,7 @@ namespace Test_Multiplayer_Shooter.Tests
 {
     public class TutorialTests
     {
-        // Job 3: the first Start in trial plays the tutorial; each stage advances as the player
+        // The first Start in trial plays the tutorial; each stage advances as the player
         // stands at its place, and the last one returns to the menu.
         [Fact]
         public void Tutorial_stages_advance_by_place_and_its_end_returns_to_the_menu()

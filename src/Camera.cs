@@ -364,7 +364,7 @@ namespace Test_Multiplayer_Shooter
 
             // Computes the same step as AddToCameraPosition but leaves cameraPosition unchanged,
             // so walls can be tested before moving.
-            Vector3 future_cameraPosition = new Vector3(0, 0, 0);
+            Vector3 future_cameraPosition = Vector3.Zero;
             Matrix rotMatrix = Matrix.CreateRotationY(leftrightRot);
             // Without active, pitch is added, so forward follows where the camera looks.
             if (!active)

@@ -74,7 +74,7 @@ namespace Test_Multiplayer_Shooter
         {
             if (!e.Gamer.IsLocal)
             {
-                e.Gamer.Tag = new Camera(this, start, target, new Vector3(0, 1, 0), PlayerIndex.One);
+                e.Gamer.Tag = new Camera(this, start, target, Vector3.Up, PlayerIndex.One);
             }
             else
             {
@@ -108,7 +108,7 @@ namespace Test_Multiplayer_Shooter
                 }
             }
 
-            return new Camera(this, start, target, new Vector3(0, 1, 0), PlayerIndex.One);
+            return new Camera(this, start, target, Vector3.Up, PlayerIndex.One);
         }
 
         /// <summary>

@@ -262,7 +262,7 @@ namespace Test_Multiplayer_Shooter
                             // direction comes from the decoded pitch and yaw.
                             case (byte)DataType.BulletPosition:
                                 // NEW BULLET IS BROADCAST!
-                                Vector3 bullet_absPos = new Vector3(0, 0, 0);
+                                Vector3 bullet_absPos = Vector3.Zero;
                                 HalfSingle readHalf16 = new HalfSingle();
 
                                 //pos x y z
@@ -280,7 +280,7 @@ namespace Test_Multiplayer_Shooter
                                 float bullet_pitch = packetReader.ReadByte() * MathHelper.TwoPi / 256f;
 
                                 //create bullet
-                                Bullet temp = new Bullet(bullet_model, bullet_absPos, new Vector3(0, 0, 0), bullet_pitch, bullet_yaw);
+                                Bullet temp = new Bullet(bullet_model, bullet_absPos, Vector3.Zero, bullet_pitch, bullet_yaw);
 
                                 temp_bullets.Add(temp);
 

@@ -471,14 +471,14 @@ namespace Test_Multiplayer_Shooter
                 // The forward vector (0, 0, -1) is pitched then yawed by the bullet's angles,
                 // giving a unit direction that move_speed scales per frame.
                 Matrix rotation = Matrix.CreateRotationX(bullet1.updownRot) * Matrix.CreateRotationY(bullet1.leftrightRot);
-                Vector3 transformedReference = Vector3.Transform(new Vector3(0, 0, -1), rotation);
+                Vector3 transformedReference = Vector3.Transform(Vector3.Forward, rotation);
                 bullet1.pos += bullet1.move_speed * transformedReference;
             }
             // Both lists advance the same way.
             foreach (Bullet bullet1 in temp_bullets)
             {
                 Matrix rotation = Matrix.CreateRotationX(bullet1.updownRot) * Matrix.CreateRotationY(bullet1.leftrightRot);
-                Vector3 transformedReference = Vector3.Transform(new Vector3(0, 0, -1), rotation);
+                Vector3 transformedReference = Vector3.Transform(Vector3.Forward, rotation);
                 bullet1.pos += bullet1.move_speed * transformedReference;
             }
         }

@@ -911,7 +911,7 @@ namespace Test_Multiplayer_Shooter
                                         // The full path resets the lobby mini-game's state before
                                         // skin selection, because a fresh lobby will reuse it.
                                         next_block = 0;
-                                        flying_player = new Vector3(0, 0, 0);
+                                        flying_player = Vector3.Zero;
                                         flying_blocks.Clear();
                                         flying_bullets.Clear();
                                         flying_player_reload = 0;
@@ -1187,7 +1187,7 @@ namespace Test_Multiplayer_Shooter
                                                     if (flying_blocks[i].pos.Y > 2 && flying_blocks[i].pos.Z + 1.5f > flying_player.Y - 1 && flying_blocks[i].pos.Z - 1.5f < flying_player.Y - 1 && flying_blocks[i].pos.X + 1.5f > flying_player.X && flying_blocks[i].pos.X - 1.5f < flying_player.X)
                                                     {
                                                         next_block = 0;
-                                                        flying_player = new Vector3(0, 0, 0);
+                                                        flying_player = Vector3.Zero;
                                                         flying_blocks.Clear();
                                                         flying_bullets.Clear();
                                                         flying_player_reload = 0;
@@ -1215,7 +1215,7 @@ namespace Test_Multiplayer_Shooter
                                                 particles.Clear();
                                             }
                                             next_block = 0;
-                                            flying_player = new Vector3(0, 0, 0);
+                                            flying_player = Vector3.Zero;
                                             if (flying_blocks.Count > 0)
                                             {
                                                 flying_blocks.Clear();

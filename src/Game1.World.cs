@@ -247,7 +247,7 @@ namespace Test_Multiplayer_Shooter
                     Matrix rotationMatrixs = Matrix.CreateRotationX(newbullet.updownRot) * Matrix.CreateRotationY(newbullet.leftrightRot);
                     // The local forward axis (0,0,-1) is rotated by pitch and yaw. The bullet is
                     // then started 0.5 along it so it does not begin inside the camera.
-                    Vector3 rotatedVectors = Vector3.Transform(new Vector3(0, 0, -1), rotationMatrixs);
+                    Vector3 rotatedVectors = Vector3.Transform(Vector3.Forward, rotationMatrixs);
                     newbullet.pos += .5f * rotatedVectors;
                     // Power 5 makes the bullet pierce: it survives hits, and only a block break
                     // stops this scan.
@@ -263,12 +263,12 @@ namespace Test_Multiplayer_Shooter
                     {
                         Bullet newbullet2 = new Bullet(model, camera.cameraPosition, camera.cameraDirection, camera.updownRot, camera.leftrightRot);
                         Matrix rotationMatrixs2 = Matrix.CreateRotationX(newbullet2.updownRot) * Matrix.CreateRotationY(newbullet2.leftrightRot + MathHelper.PiOver4);
-                        Vector3 rotatedVectors2 = Vector3.Transform(new Vector3(0, 0, -1), rotationMatrixs2);
+                        Vector3 rotatedVectors2 = Vector3.Transform(Vector3.Forward, rotationMatrixs2);
                         newbullet2.pos += .5f * rotatedVectors2;
                         bullets.Add(newbullet2);
                         Bullet newbullet3 = new Bullet(model, camera.cameraPosition, camera.cameraDirection, camera.updownRot, camera.leftrightRot);
                         Matrix rotationMatrixs3 = Matrix.CreateRotationX(newbullet3.updownRot) * Matrix.CreateRotationY(newbullet3.leftrightRot - MathHelper.PiOver4);
-                        Vector3 rotatedVectors3 = Vector3.Transform(new Vector3(0, 0, -1), rotationMatrixs3);
+                        Vector3 rotatedVectors3 = Vector3.Transform(Vector3.Forward, rotationMatrixs3);
                         newbullet3.pos += .5f * rotatedVectors3;
                         bullets.Add(newbullet3);
                     }

@@ -106,7 +106,7 @@ namespace Test_Multiplayer_Shooter
         bool thirdPlayer = false;
         bool fourthPlayer = false;
         
-        Vector3 power_pos = new Vector3(0, 0, 0);
+        Vector3 power_pos = Vector3.Zero;
         int power_type = 0;
 
         int sound_timer = 0;

@@ -44,19 +44,19 @@ namespace Test_Multiplayer_Shooter
                     life = 20;
                     cameraRotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(new Vector3(0, 0, -1), cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
                     break;
                 case 3:
                     life = 30;
                     cameraRotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(new Vector3(0, 0, -1), cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
                     break;
                 case 4:
                     life = 30;
                     cameraRotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(new Vector3(0, 0, -1), cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
                     break;
             }
         }

@@ -578,11 +578,11 @@ namespace Test_Multiplayer_Shooter
                         display_name += " Won ";
                         if (trial_mode == false)
                         {
-                            dt = DateTime.Today;
+                            date = DateTime.Today;
                             // Friday, Saturday and Sunday all count for double points. For
                             // example, 3 starting players earn 24 points on those days and 12 on
                             // other days.
-                            if (dt.DayOfWeek == DayOfWeek.Friday || dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
+                            if (date.DayOfWeek == DayOfWeek.Friday || date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
                             {
                                 display_name += (starting_players * 8) + " Points!";
                             }

@@ -101,7 +101,7 @@ namespace Test_Multiplayer_Shooter
         {
             // Set on the first packet of a call so temp_bullets is emptied once per call, not once
             // per packet; bullets from every packet read in this call are kept together.
-            bool next = true;
+            bool first_packet = true;
 
             if (!trial_mode)
             {
@@ -109,10 +109,10 @@ namespace Test_Multiplayer_Shooter
                 while (gamer.IsDataAvailable)
                 {
 
-                    if (next)
+                    if (first_packet)
                     {
                         temp_bullets.Clear();
-                        next = false;
+                        first_packet = false;
                     }
 
                     NetworkGamer sender;

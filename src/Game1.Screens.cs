@@ -259,11 +259,11 @@ namespace Test_Multiplayer_Shooter
             
             spriteBatch.Begin();
 
-            dt = DateTime.Today;
+            date = DateTime.Today;
 
             // DateTime.Today uses the local clock, so the weekend banner follows the player's time
             // zone.
-            if (dt.DayOfWeek == DayOfWeek.Friday || dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
+            if (date.DayOfWeek == DayOfWeek.Friday || date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
             {
                 spriteBatch.DrawString(font, "Double MP Weekend!", new Vector2(70 , 50), Color.YellowGreen);
                 spriteBatch.DrawString(font, "Double MP Weekend!", new Vector2(445, 50), Color.YellowGreen);
@@ -436,7 +436,7 @@ namespace Test_Multiplayer_Shooter
         {
 
             // One Random for the pass, so beams spawned in the same frame differ.
-            Random rando = new Random();
+            Random random = new Random();
             for (int i = 0; i < particles.Count(); i++)
             {
                 particles[i].Update();
@@ -448,8 +448,8 @@ namespace Test_Multiplayer_Shooter
                     if (particles[i].life % 10 == 0)
                     {
                         // Next(0, 4) yields 0 to 3.
-                        int im = rando.Next(0, 4);
-                        Particle particle = new Particle(1, beam, particles[i].pos, im, 0, beam_texture);
+                        int spin = random.Next(0, 4);
+                        Particle particle = new Particle(1, beam, particles[i].pos, spin, 0, beam_texture);
                         particles.Add(particle);
                     }
                 }

@@ -536,12 +536,12 @@ namespace Test_Multiplayer_Shooter
                         trial_mode = true;
                         for (int i = 0; i < gamer_viewports.Count(); i += 1)
                         {
-                            // Only the first joined player (pad first) can answer the warning. The
+                            // Only the first joined player (first_pad) can answer the warning. The
                             // loop always exits at index 0 through break or by falling through, so
                             // it acts as a single check.
                             if (gamer_viewports[0] != null)
                             {
-                                if (GamePad.GetState(first).Buttons.Back == ButtonState.Pressed)
+                                if (GamePad.GetState(first_pad).Buttons.Back == ButtonState.Pressed)
                                 {
                                     warning = false;
                                     trial_mode = false;
@@ -580,7 +580,7 @@ namespace Test_Multiplayer_Shooter
                                     fourthPlayer = false;
                                     break;
                                 }
-                                else if (GamePad.GetState(first).Buttons.A == ButtonState.Pressed)
+                                else if (GamePad.GetState(first_pad).Buttons.A == ButtonState.Pressed)
                                 {
                                     warning = false;
                                     menu = false;
@@ -657,7 +657,7 @@ namespace Test_Multiplayer_Shooter
                                     camera[nextPlayer].which = PlayerIndex.One;
                                     if (nextPlayer == 0)
                                     {
-                                        first = PlayerIndex.One;
+                                        first_pad = PlayerIndex.One;
                                     }
                                     gamer_viewports[nextPlayer] = g;
                                     firstPlayer = true;
@@ -686,7 +686,7 @@ namespace Test_Multiplayer_Shooter
                                     camera[nextPlayer].which = PlayerIndex.Two;
                                     if (nextPlayer == 0)
                                     {
-                                        first = PlayerIndex.Two;
+                                        first_pad = PlayerIndex.Two;
                                     }
                                     gamer_viewports[nextPlayer] = g;
                                     secondPlayer = true;
@@ -713,7 +713,7 @@ namespace Test_Multiplayer_Shooter
                                     camera[nextPlayer].which = PlayerIndex.Three;
                                     if (nextPlayer == 0)
                                     {
-                                        first = PlayerIndex.Three;
+                                        first_pad = PlayerIndex.Three;
                                     }
                                     gamer_viewports[nextPlayer] = g;
                                     thirdPlayer = true;
@@ -740,7 +740,7 @@ namespace Test_Multiplayer_Shooter
                                     camera[nextPlayer].which = PlayerIndex.Four;
                                     if (nextPlayer == 0)
                                     {
-                                        first = PlayerIndex.Four;
+                                        first_pad = PlayerIndex.Four;
                                     }
                                     gamer_viewports[nextPlayer] = g;
                                     fourthPlayer = true;
@@ -824,7 +824,7 @@ namespace Test_Multiplayer_Shooter
                             }
                             // Start on the first player's pad leaves the menu. The scan below
                             // decides whether the signed-in gamers still match the joined cameras.
-                            if (gamer_viewports[0] != null && GamePad.GetState(first).Buttons.Start == ButtonState.Pressed)
+                            if (gamer_viewports[0] != null && GamePad.GetState(first_pad).Buttons.Start == ButtonState.Pressed)
                             {
                                 // new_player ends up false if some signed-in gamer has no camera,
                                 // or if more gamers are signed in than joined. Either case resets

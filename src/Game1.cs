@@ -17,7 +17,7 @@ namespace Test_Multiplayer_Shooter
 {
 	public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        DateTime dt;
+        DateTime date;
         Vector3 flying_player;
         Texture2D[] gamer_picture = new Texture2D[2];
         GamerProfile[] profile = new GamerProfile[2];
@@ -202,7 +202,7 @@ namespace Test_Multiplayer_Shooter
         bool check_unlock =false;
         bool new_unlock =false;
 
-        PlayerIndex first;
+        PlayerIndex first_pad;
         
 		Model mark;
         Model breaker;

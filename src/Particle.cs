@@ -15,7 +15,7 @@ namespace Test_Multiplayer_Shooter
         public float updownRot;
         public int life;
         public Texture2D texture;
-        Matrix cameraRotation;
+        Matrix rotation;
         Vector3 rotatedVector;
         /// <summary>
         /// 0 does not move, 1 rises and spins, 2 flies up and then turns into 3, 3 falls fast, 4
@@ -42,21 +42,21 @@ namespace Test_Multiplayer_Shooter
                     break;
                 case 2:
                     life = 20;
-                    cameraRotation = Matrix.CreateRotationY(leftrightRot);
+                    rotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, rotation);
                     break;
                 case 3:
                     life = 30;
-                    cameraRotation = Matrix.CreateRotationY(leftrightRot);
+                    rotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, rotation);
                     break;
                 case 4:
                     life = 30;
-                    cameraRotation = Matrix.CreateRotationY(leftrightRot);
+                    rotation = Matrix.CreateRotationY(leftrightRot);
 
-                    rotatedVector = Vector3.Transform(Vector3.Forward, cameraRotation);
+                    rotatedVector = Vector3.Transform(Vector3.Forward, rotation);
                     break;
             }
         }
